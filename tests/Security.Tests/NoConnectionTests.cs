@@ -11,10 +11,11 @@ namespace Security.Tests
     /// </summary>
     public class NoConnectionTests
     {
-        private const string Unreachable = "Data Source=/no/such/folder/security.db;Connect Timeout=1";
+        private const string Unreachable = "Data Source=/no/such/folder/security.db";
 
         public NoConnectionTests()
         {
+            TestDatabase.Register();
             AppSettings.Set("SSOConnectionString", Unreachable);
             AppSettings.Set("SSOLogConnectionString", "");
         }

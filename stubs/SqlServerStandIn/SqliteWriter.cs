@@ -1,0 +1,489 @@
+// Stand-in for SQL Server: writes one T-SQL statement or expression, as ScriptDom parsed it, as
+// SQLite SQL. T-SQL variables become bound parameters; SQL Server's functions become the
+// application functions of Functions.cs.
+using System.Globalization;
+using System.Text;
+using Microsoft.SqlServer.TransactSql.ScriptDom;
+
+namespace SqlServerStandIn;
+
+/// <summary>A result column as the SELECT list names it: its name, its inferred type, or a '*'.</summary>
+internal sealed record ColumnInfo(string Name, SqlType Type, bool Star);
+
+internal sealed class SqliteWriter
+{
+    readonly Engine engine;
+    readonly Scope scope;
+    readonly List<Dictionary<string, string>> tableScopes = new();
+    readonly Dictionary<string, string> parameterNames = new(StringComparer.OrdinalIgnoreCase);
+    public readonly Dictionary<string, object> Parameters = new();
+    int hidden;
+
+    public SqliteWriter(Engine engine, Scope scope)
+    {
+        this.engine = engine;
+        this.scope = scope;
+    }
+
+    public const string HiddenPrefix = "__expr";
+    public static string Quote(string name) => "\"" + name.Replace("\"", "\"\"") + "\"";
+    static string Last(MultiPartIdentifier id) => id.Identifiers[id.Identifiers.Count - 1].Value;
+    static NotSupportedException Unsupported(TSqlFragment f) => new($"The SQL Server stand-in does not support {f.GetType().Name} (line {f.StartLine}).");
+
+    string Bind(string key, object storageValue)
+    {
+        if (!parameterNames.TryGetValue(key, out string name))
+            parameterNames[key] = name = "@p" + parameterNames.Count;
+        Parameters[name] = storageValue;
+        return name;
+    }
+
+    // ---------------------------------------------------------------- statements
+
+    public string Select(SelectStatement s, List<ColumnInfo> columns)
+    {
+        if (s.Into != null) throw Unsupported(s);
+        return Ctes(s.WithCtesAndXmlNamespaces) + Query(s.QueryExpression, columns);
+    }
+
+    string Ctes(WithCtesAndXmlNamespaces with)
+    {
+        if (with == null || with.CommonTableExpressions.Count == 0) return string.Empty;
+        return "WITH RECURSIVE " + string.Join(", ", with.CommonTableExpressions.Select(cte =>
+            Quote(cte.ExpressionName.Value)
+            + (cte.Columns.Count > 0 ? " (" + string.Join(", ", cte.Columns.Select(c => Quote(c.Value))) + ")" : string.Empty)
+            + " AS (" + Query(cte.QueryExpression, null) + ")")) + " ";
+    }
+
+    public string Query(QueryExpression q, List<ColumnInfo> columns)
+    {
+        switch (q)
+        {
+            case QuerySpecification spec:
+                return Spec(spec, columns);
+            case BinaryQueryExpression binary:
+                string op = binary.BinaryQueryExpressionType switch
+                {
+                    BinaryQueryExpressionType.Union => binary.All ? "UNION ALL" : "UNION",
+                    BinaryQueryExpressionType.Except => "EXCEPT",
+                    _ => "INTERSECT"
+                };
+                return Member(binary.FirstQueryExpression, columns) + " " + op + " " + Member(binary.SecondQueryExpression, null)
+                    + OrderAndLimit(binary.OrderByClause, null, binary.OffsetClause);
+            case QueryParenthesisExpression paren:
+                return "SELECT * FROM (" + Query(paren.QueryExpression, columns) + ")" + OrderAndLimit(paren.OrderByClause, null, paren.OffsetClause);
+            default:
+                throw Unsupported(q);
+        }
+    }
+
+    string Member(QueryExpression q, List<ColumnInfo> columns) =>
+        q is QuerySpecification s && s.OrderByClause == null && s.TopRowFilter == null && s.OffsetClause == null
+            ? Spec(s, columns) : "SELECT * FROM (" + Query(q, columns) + ")";
+
+    string Spec(QuerySpecification s, List<ColumnInfo> columns)
+    {
+        tableScopes.Add(new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase));
+        try
+        {
+            bool forXml = s.ForClause is XmlForClause;
+            if (s.ForClause != null && !forXml) throw Unsupported(s.ForClause);
+            string from = s.FromClause == null ? string.Empty : " FROM " + string.Join(", ", s.FromClause.TableReferences.Select(TableRef));
+            var sql = new StringBuilder("SELECT ");
+            if (s.UniqueRowFilter == UniqueRowFilter.Distinct) sql.Append("DISTINCT ");
+            sql.Append(forXml ? Expr(((SelectScalarExpression)s.SelectElements.Single()).Expression) + " AS \"v\"" : Elements(s.SelectElements, columns));
+            sql.Append(from);
+            if (s.WhereClause != null) sql.Append(" WHERE ").Append(Bool(s.WhereClause.SearchCondition));
+            if (s.GroupByClause != null)
+                sql.Append(" GROUP BY ").Append(string.Join(", ", s.GroupByClause.GroupingSpecifications.Select(g =>
+                    g is ExpressionGroupingSpecification e ? Expr(e.Expression) : throw Unsupported(g))));
+            if (s.HavingClause != null) sql.Append(" HAVING ").Append(Bool(s.HavingClause.SearchCondition));
+            sql.Append(OrderAndLimit(s.OrderByClause, s.TopRowFilter, s.OffsetClause));
+            // FOR XML PATH('') joins the rows' single value into one string.
+            return forXml ? "SELECT group_concat(\"v\", '') FROM (" + sql + ")" : sql.ToString();
+        }
+        finally
+        {
+            tableScopes.RemoveAt(tableScopes.Count - 1);
+        }
+    }
+
+    string Elements(IList<SelectElement> elements, List<ColumnInfo> columns)
+    {
+        var parts = new List<string>();
+        foreach (SelectElement element in elements)
+        {
+            switch (element)
+            {
+                case SelectStarExpression star:
+                    parts.Add(star.Qualifier == null ? "*" : Quote(Last(star.Qualifier)) + ".*");
+                    columns?.Add(new ColumnInfo(null, null, true));
+                    break;
+                case SelectScalarExpression scalar:
+                    string name = scalar.ColumnName?.Value
+                        ?? (scalar.Expression is ColumnReferenceExpression c && c.ColumnType == ColumnType.Regular ? Last(c.MultiPartIdentifier) : null);
+                    parts.Add(Expr(scalar.Expression) + " AS " + Quote(name ?? HiddenPrefix + hidden++));
+                    columns?.Add(new ColumnInfo(name ?? string.Empty, Infer(scalar.Expression), false));
+                    break;
+                case SelectSetVariable set:
+                    parts.Add(Expr(set.Expression) + " AS " + Quote(HiddenPrefix + hidden++));
+                    columns?.Add(new ColumnInfo(set.Variable.Name, Infer(set.Expression), false));
+                    break;
+                default:
+                    throw Unsupported(element);
+            }
+        }
+        return string.Join(", ", parts);
+    }
+
+    string OrderAndLimit(OrderByClause order, TopRowFilter top, OffsetClause offset)
+    {
+        var sql = new StringBuilder();
+        if (order != null)
+            sql.Append(" ORDER BY ").Append(string.Join(", ", order.OrderByElements.Select(o =>
+                Expr(o.Expression) + (o.SortOrder == SortOrder.Descending ? " DESC" : o.SortOrder == SortOrder.Ascending ? " ASC" : string.Empty))));
+        if (top != null)
+        {
+            if (top.Percent || top.WithTies) throw Unsupported(top);
+            sql.Append(" LIMIT ").Append(Expr(top.Expression));
+        }
+        else if (offset != null)
+            sql.Append(" LIMIT ").Append(offset.FetchExpression == null ? "-1" : Expr(offset.FetchExpression))
+               .Append(" OFFSET ").Append(Expr(offset.OffsetExpression));
+        return sql.ToString();
+    }
+
+    string TableRef(TableReference t)
+    {
+        switch (t)
+        {
+            case NamedTableReference named:
+                string table = named.SchemaObject.BaseIdentifier.Value;
+                string alias = named.Alias?.Value;
+                tableScopes[^1][alias ?? table] = table;
+                return Quote(table) + (alias != null ? " AS " + Quote(alias) : string.Empty);
+            case QualifiedJoin join:
+                string kind = join.QualifiedJoinType switch
+                {
+                    QualifiedJoinType.Inner => "INNER JOIN",
+                    QualifiedJoinType.LeftOuter => "LEFT OUTER JOIN",
+                    QualifiedJoinType.RightOuter => "RIGHT OUTER JOIN",
+                    _ => "FULL OUTER JOIN"
+                };
+                // SQL Server's "A JOIN B JOIN C ON .. ON .." nests the second join; SQLite takes it in parentheses.
+                return TableRef(join.FirstTableReference) + " " + kind + " " + Nested(join.SecondTableReference) + " ON " + Bool(join.SearchCondition);
+            case UnqualifiedJoin cross when cross.UnqualifiedJoinType == UnqualifiedJoinType.CrossJoin:
+                return TableRef(cross.FirstTableReference) + " CROSS JOIN " + Nested(cross.SecondTableReference);
+            case JoinParenthesisTableReference paren:
+                return "(" + TableRef(paren.Join) + ")";
+            case QueryDerivedTable derived when derived.Columns.Count == 0:
+                tableScopes[^1][derived.Alias.Value] = null;
+                return "(" + Query(derived.QueryExpression, null) + ") AS " + Quote(derived.Alias.Value);
+            default:
+                throw Unsupported(t);
+        }
+    }
+
+    string Nested(TableReference t) => t is JoinTableReference ? "(" + TableRef(t) + ")" : TableRef(t);
+
+    static string TargetName(TableReference target) =>
+        target is NamedTableReference n ? n.SchemaObject.BaseIdentifier.Value : throw Unsupported(target);
+
+    string Converted(SqlType type, string expression) =>
+        $"tsql_convert('{type.Name}', {type.Length}, {expression}, 0)";
+
+    public string Insert(InsertStatement s, out string table)
+    {
+        InsertSpecification spec = s.InsertSpecification;
+        if (spec.OutputClause != null || spec.OutputIntoClause != null || spec.TopRowFilter != null) throw Unsupported(spec);
+        string name = table = TargetName(spec.Target);
+        List<TableColumn> all = engine.Columns(name);
+        List<TableColumn> targets = spec.Columns.Count > 0
+            ? spec.Columns.Select(c => engine.Column(name, Last(c.MultiPartIdentifier)) ?? throw new StandInException($"Invalid column name '{Last(c.MultiPartIdentifier)}'.")).ToList()
+            : all.Where(c => !c.Identity).ToList();
+        var sql = new StringBuilder(Ctes(s.WithCtesAndXmlNamespaces));
+        sql.Append("INSERT INTO ").Append(Quote(table));
+        switch (spec.InsertSource)
+        {
+            case ValuesInsertSource values when values.IsDefaultValues:
+                return sql.Append(" DEFAULT VALUES").ToString();
+            case ValuesInsertSource values:
+                sql.Append(" (").Append(string.Join(", ", targets.Select(c => Quote(c.Name)))).Append(") VALUES ");
+                sql.Append(string.Join(", ", values.RowValues.Select(row =>
+                {
+                    if (row.ColumnValues.Count != targets.Count)
+                        throw new StandInException("There are fewer columns in the INSERT statement than values specified in the VALUES clause.");
+                    return "(" + string.Join(", ", row.ColumnValues.Select((v, i) => Converted(targets[i].Type, Expr(v)))) + ")";
+                })));
+                return sql.ToString();
+            case SelectInsertSource select:
+                sql.Append(" (").Append(string.Join(", ", targets.Select(c => Quote(c.Name)))).Append(") ");
+                return sql.Append(Query(select.Select, null)).ToString();
+            default:
+                throw Unsupported(spec.InsertSource);
+        }
+    }
+
+    public string Update(UpdateStatement s)
+    {
+        UpdateSpecification spec = s.UpdateSpecification;
+        if (spec.FromClause != null || spec.OutputClause != null || spec.OutputIntoClause != null || spec.TopRowFilter != null) throw Unsupported(spec);
+        string table = TargetName(spec.Target);
+        tableScopes.Add(new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase) { [table] = table });
+        var sets = spec.SetClauses.Select(clause =>
+        {
+            if (clause is not AssignmentSetClause set || set.Column == null || set.Variable != null) throw Unsupported(clause);
+            string name = Last(set.Column.MultiPartIdentifier);
+            TableColumn column = engine.Column(table, name) ?? throw new StandInException($"Invalid column name '{name}'.");
+            string value = Compound(set.AssignmentKind, Quote(name), Expr(set.NewValue));
+            return Quote(column.Name) + " = " + Converted(column.Type, value);
+        }).ToList();
+        string where = spec.WhereClause == null ? string.Empty : " WHERE " + Bool(spec.WhereClause.SearchCondition);
+        tableScopes.RemoveAt(tableScopes.Count - 1);
+        return Ctes(s.WithCtesAndXmlNamespaces) + "UPDATE " + Quote(table) + " SET " + string.Join(", ", sets) + where;
+    }
+
+    public string Delete(DeleteStatement s)
+    {
+        DeleteSpecification spec = s.DeleteSpecification;
+        if (spec.FromClause != null || spec.OutputClause != null || spec.OutputIntoClause != null || spec.TopRowFilter != null) throw Unsupported(spec);
+        string table = TargetName(spec.Target);
+        tableScopes.Add(new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase) { [table] = table });
+        string where = spec.WhereClause == null ? string.Empty : " WHERE " + Bool(spec.WhereClause.SearchCondition);
+        tableScopes.RemoveAt(tableScopes.Count - 1);
+        return Ctes(s.WithCtesAndXmlNamespaces) + "DELETE FROM " + Quote(table) + where;
+    }
+
+    public static string Compound(AssignmentKind kind, string target, string value) => kind switch
+    {
+        AssignmentKind.Equals => value,
+        AssignmentKind.AddEquals => $"tsql_add({target}, {value})",
+        AssignmentKind.SubtractEquals => $"({target} - {value})",
+        AssignmentKind.MultiplyEquals => $"({target} * {value})",
+        AssignmentKind.DivideEquals => $"({target} / {value})",
+        _ => throw new NotSupportedException($"The SQL Server stand-in does not support {kind} assignments.")
+    };
+
+    // ---------------------------------------------------------------- expressions
+
+    public string Expr(ScalarExpression e)
+    {
+        switch (e)
+        {
+            case ColumnReferenceExpression c:
+                if (c.ColumnType == ColumnType.Wildcard) return "*";
+                var ids = c.MultiPartIdentifier.Identifiers;
+                return ids.Count >= 2 ? Quote(ids[^2].Value) + "." + Quote(ids[^1].Value) : Quote(ids[0].Value);
+            case IntegerLiteral or NumericLiteral or RealLiteral or MoneyLiteral:
+                return ((Literal)e).Value;
+            case StringLiteral s:
+                return "'" + s.Value.Replace("'", "''") + "'";
+            case NullLiteral:
+                return "NULL";
+            case BinaryLiteral b:
+                return "X'" + b.Value[2..] + "'";
+            case VariableReference v:
+                return Bind(v.Name, scope.Get(v.Name).Value);
+            case GlobalVariableExpression g:
+                return Bind(g.Name, engine.GlobalVariable(g.Name));
+            case ParenthesisExpression p:
+                return "(" + Expr(p.Expression) + ")";
+            case UnaryExpression u:
+                return u.UnaryExpressionType switch
+                {
+                    UnaryExpressionType.Negative => "(-" + Expr(u.Expression) + ")",
+                    UnaryExpressionType.BitwiseNot => "(~" + Expr(u.Expression) + ")",
+                    _ => Expr(u.Expression)
+                };
+            case BinaryExpression b:
+                string l = Expr(b.FirstExpression), r = Expr(b.SecondExpression);
+                return b.BinaryExpressionType switch
+                {
+                    BinaryExpressionType.Add => $"tsql_add({l}, {r})",
+                    BinaryExpressionType.Subtract => $"({l} - {r})",
+                    BinaryExpressionType.Multiply => $"({l} * {r})",
+                    BinaryExpressionType.Divide => $"({l} / {r})",
+                    BinaryExpressionType.Modulo => $"({l} % {r})",
+                    BinaryExpressionType.BitwiseAnd => $"({l} & {r})",
+                    BinaryExpressionType.BitwiseOr => $"({l} | {r})",
+                    _ => $"(({l} | {r}) - ({l} & {r}))"
+                };
+            case FunctionCall f:
+                return Function(f);
+            case CastCall cast:
+                return Convert(SqlType.From(cast.DataType), Expr(cast.Parameter), null);
+            case ConvertCall convert:
+                return Convert(SqlType.From(convert.DataType), Expr(convert.Parameter), convert.Style);
+            case SearchedCaseExpression sc:
+                return "CASE" + string.Concat(sc.WhenClauses.Select(w => " WHEN " + Bool(w.WhenExpression) + " THEN " + Expr(w.ThenExpression)))
+                    + (sc.ElseExpression != null ? " ELSE " + Expr(sc.ElseExpression) : string.Empty) + " END";
+            case SimpleCaseExpression sc:
+                return "CASE " + Expr(sc.InputExpression) + string.Concat(sc.WhenClauses.Select(w => " WHEN " + Expr(w.WhenExpression) + " THEN " + Expr(w.ThenExpression)))
+                    + (sc.ElseExpression != null ? " ELSE " + Expr(sc.ElseExpression) : string.Empty) + " END";
+            case IIfCall iif:
+                return "CASE WHEN " + Bool(iif.Predicate) + " THEN " + Expr(iif.ThenExpression) + " ELSE " + Expr(iif.ElseExpression) + " END";
+            case CoalesceExpression co:
+                return "coalesce(" + string.Join(", ", co.Expressions.Select(Expr)) + ")";
+            case NullIfExpression ni:
+                return "nullif(" + Expr(ni.FirstExpression) + ", " + Expr(ni.SecondExpression) + ")";
+            case ScalarSubquery sub:
+                return "(" + Query(sub.QueryExpression, null) + ")";
+            case ParameterlessCall pc when pc.ParameterlessCallType == ParameterlessCallType.CurrentTimestamp:
+                return "tsql_getdate()";
+            default:
+                throw Unsupported(e);
+        }
+    }
+
+    string Convert(SqlType type, string value, ScalarExpression style) =>
+        $"tsql_convert('{type.Name}', {type.Length}, {value}, {(style == null ? "0" : Expr(style))})";
+
+    static string PartName(ScalarExpression e) => e switch
+    {
+        ColumnReferenceExpression c => Last(c.MultiPartIdentifier),
+        StringLiteral s => s.Value,
+        _ => throw Unsupported(e)
+    };
+
+    string Function(FunctionCall f)
+    {
+        if (f.CallTarget != null) throw Unsupported(f);
+        string name = f.FunctionName.Value.ToUpperInvariant();
+        var args = f.Parameters;
+        string Arg(int i) => Expr(args[i]);
+        string distinct = f.UniqueRowFilter == UniqueRowFilter.Distinct ? "DISTINCT " : string.Empty;
+        string call = name switch
+        {
+            "GETDATE" or "SYSDATETIME" => "tsql_getdate()",
+            "GETUTCDATE" or "SYSUTCDATETIME" => "tsql_getutcdate()",
+            "NEWID" => "tsql_newid()",
+            "SCOPE_IDENTITY" => Bind("SCOPE_IDENTITY()", engine.GlobalVariable("@@IDENTITY")),
+            "DATEADD" => $"tsql_dateadd('{PartName(args[0])}', {Arg(1)}, {Arg(2)})",
+            "DATEDIFF" => $"tsql_datediff('{PartName(args[0])}', {Arg(1)}, {Arg(2)})",
+            "DATEPART" => $"tsql_datepart('{PartName(args[0])}', {Arg(1)})",
+            "YEAR" or "MONTH" or "DAY" => $"tsql_datepart('{name}', {Arg(0)})",
+            "ISNULL" => $"ifnull({Arg(0)}, {Arg(1)})",
+            "LEN" => $"length(rtrim({Arg(0)}))",
+            "SUBSTRING" => $"substr({Arg(0)}, {Arg(1)}, {Arg(2)})",
+            "CHARINDEX" => args.Count == 2 ? $"instr(lower({Arg(1)}), lower({Arg(0)}))"
+                : $"CASE WHEN instr(lower(substr({Arg(1)}, {Arg(2)})), lower({Arg(0)})) = 0 THEN 0 ELSE instr(lower(substr({Arg(1)}, {Arg(2)})), lower({Arg(0)})) + {Arg(2)} - 1 END",
+            "LEFT" => $"substr({Arg(0)}, 1, {Arg(1)})",
+            "RIGHT" => $"CASE WHEN {Arg(1)} >= length({Arg(0)}) THEN {Arg(0)} ELSE substr({Arg(0)}, -({Arg(1)})) END",
+            "STUFF" => $"tsql_stuff({Arg(0)}, {Arg(1)}, {Arg(2)}, {Arg(3)})",
+            "COUNT" or "COUNT_BIG" => "count(" + distinct + string.Join(", ", args.Select(Expr)) + ")",
+            _ => name.ToLowerInvariant() + "(" + distinct + string.Join(", ", args.Select(Expr)) + ")"
+        };
+        if (f.OverClause == null) return call;
+        var over = new List<string>();
+        if (f.OverClause.Partitions.Count > 0) over.Add("PARTITION BY " + string.Join(", ", f.OverClause.Partitions.Select(Expr)));
+        if (f.OverClause.OrderByClause != null) over.Add(OrderAndLimit(f.OverClause.OrderByClause, null, null).Trim());
+        return call + " OVER (" + string.Join(" ", over) + ")";
+    }
+
+    public string Bool(BooleanExpression b)
+    {
+        switch (b)
+        {
+            case BooleanComparisonExpression c:
+                string op = c.ComparisonType switch
+                {
+                    BooleanComparisonType.Equals => "=",
+                    BooleanComparisonType.GreaterThan => ">",
+                    BooleanComparisonType.LessThan => "<",
+                    BooleanComparisonType.GreaterThanOrEqualTo or BooleanComparisonType.NotLessThan => ">=",
+                    BooleanComparisonType.LessThanOrEqualTo or BooleanComparisonType.NotGreaterThan => "<=",
+                    _ => "<>"
+                };
+                return "(" + Expr(c.FirstExpression) + " " + op + " " + Expr(c.SecondExpression) + ")";
+            case BooleanBinaryExpression bin:
+                return "(" + Bool(bin.FirstExpression) + (bin.BinaryExpressionType == BooleanBinaryExpressionType.And ? " AND " : " OR ") + Bool(bin.SecondExpression) + ")";
+            case BooleanNotExpression not:
+                return "(NOT " + Bool(not.Expression) + ")";
+            case BooleanParenthesisExpression paren:
+                return "(" + Bool(paren.Expression) + ")";
+            case BooleanIsNullExpression isNull:
+                return "(" + Expr(isNull.Expression) + (isNull.IsNot ? " IS NOT NULL)" : " IS NULL)");
+            case InPredicate inP:
+                string list = inP.Subquery != null ? Query(inP.Subquery.QueryExpression, null) : string.Join(", ", inP.Values.Select(Expr));
+                return "(" + Expr(inP.Expression) + (inP.NotDefined ? " NOT IN (" : " IN (") + list + "))";
+            case LikePredicate like:
+                return "(" + Expr(like.FirstExpression) + (like.NotDefined ? " NOT LIKE " : " LIKE ") + Expr(like.SecondExpression)
+                    + (like.EscapeExpression != null ? " ESCAPE " + Expr(like.EscapeExpression) : string.Empty) + ")";
+            case ExistsPredicate exists:
+                return "(EXISTS (" + Query(exists.Subquery.QueryExpression, null) + "))";
+            case BooleanTernaryExpression between:
+                return "(" + Expr(between.FirstExpression) + (between.TernaryExpressionType == BooleanTernaryExpressionType.NotBetween ? " NOT BETWEEN " : " BETWEEN ")
+                    + Expr(between.SecondExpression) + " AND " + Expr(between.ThirdExpression) + ")";
+            default:
+                throw Unsupported(b);
+        }
+    }
+
+    // ---------------------------------------------------------------- types
+
+    /// <summary>The SQL Server type of an expression where it can be told from the text; else null.</summary>
+    public SqlType Infer(ScalarExpression e)
+    {
+        switch (e)
+        {
+            case ColumnReferenceExpression c when c.ColumnType == ColumnType.Regular:
+                var ids = c.MultiPartIdentifier.Identifiers;
+                string qualifier = ids.Count >= 2 ? ids[^2].Value : null;
+                for (int level = tableScopes.Count - 1; level >= 0; level--)
+                    foreach (var (alias, table) in tableScopes[level])
+                        if (table != null && (qualifier == null || string.Equals(alias, qualifier, StringComparison.OrdinalIgnoreCase))
+                            && engine.Column(table, ids[^1].Value) is TableColumn column)
+                            return column.Type;
+                return null;
+            case StringLiteral: return SqlType.NVarChar;
+            case IntegerLiteral i: return long.Parse(i.Value, CultureInfo.InvariantCulture) is >= int.MinValue and <= int.MaxValue ? SqlType.Int : SqlType.BigInt;
+            case NumericLiteral or MoneyLiteral: return SqlType.Decimal;
+            case RealLiteral: return SqlType.Float;
+            case VariableReference v: return scope.Get(v.Name).Type;
+            case ParenthesisExpression p: return Infer(p.Expression);
+            case UnaryExpression u: return Infer(u.Expression);
+            case CastCall cast: return SqlType.From(cast.DataType);
+            case ConvertCall convert: return SqlType.From(convert.DataType);
+            case SearchedCaseExpression sc: return sc.WhenClauses.Select(w => Infer(w.ThenExpression)).Append(sc.ElseExpression == null ? null : Infer(sc.ElseExpression)).FirstOrDefault(t => t != null);
+            case SimpleCaseExpression sc: return sc.WhenClauses.Select(w => Infer(w.ThenExpression)).Append(sc.ElseExpression == null ? null : Infer(sc.ElseExpression)).FirstOrDefault(t => t != null);
+            case IIfCall iif: return Infer(iif.ThenExpression) ?? Infer(iif.ElseExpression);
+            case CoalesceExpression co: return co.Expressions.Select(Infer).FirstOrDefault(t => t != null);
+            case NullIfExpression ni: return Infer(ni.FirstExpression);
+            case ScalarSubquery sub:
+                return sub.QueryExpression is QuerySpecification spec && spec.SelectElements.Count == 1 && spec.SelectElements[0] is SelectScalarExpression inner
+                    ? (spec.ForClause != null ? SqlType.NVarChar : InferIn(spec, inner.Expression)) : null;
+            case BinaryExpression b:
+                SqlType l = Infer(b.FirstExpression), r = Infer(b.SecondExpression);
+                return b.BinaryExpressionType == BinaryExpressionType.Add && (l?.IsText == true || r?.IsText == true) ? SqlType.NVarChar : l ?? r;
+            case FunctionCall f:
+                return f.FunctionName.Value.ToUpperInvariant() switch
+                {
+                    "COUNT" or "LEN" or "CHARINDEX" or "DATEDIFF" or "DATEPART" or "YEAR" or "MONTH" or "DAY" => SqlType.Int,
+                    "COUNT_BIG" or "ROW_NUMBER" or "RANK" or "DENSE_RANK" => SqlType.BigInt,
+                    "GETDATE" or "GETUTCDATE" or "SYSDATETIME" or "SYSUTCDATETIME" or "DATEADD" => SqlType.DateTime2,
+                    "NEWID" => SqlType.UniqueIdentifier,
+                    "SCOPE_IDENTITY" => SqlType.Decimal,
+                    "LTRIM" or "RTRIM" or "STUFF" or "SUBSTRING" or "REPLACE" or "LEFT" or "RIGHT" or "UPPER" or "LOWER" => SqlType.NVarChar,
+                    "ISNULL" or "MAX" or "MIN" or "SUM" or "AVG" or "ABS" or "ROUND" => f.Parameters.Count > 0 ? Infer(f.Parameters[0]) : null,
+                    _ => null
+                };
+            case ParameterlessCall: return SqlType.DateTime2;
+            default: return null;
+        }
+    }
+
+    SqlType InferIn(QuerySpecification spec, ScalarExpression e)
+    {
+        tableScopes.Add(new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase));
+        try
+        {
+            if (spec.FromClause != null)
+                foreach (var t in spec.FromClause.TableReferences) TableRef(t);
+            return Infer(e);
+        }
+        finally
+        {
+            tableScopes.RemoveAt(tableScopes.Count - 1);
+        }
+    }
+}
