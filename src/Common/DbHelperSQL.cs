@@ -79,9 +79,10 @@ namespace ZALNERA.SSO.Management.Common
         private static DataSet Fill(DbCommand cmd, string tableName)
         {
             DataSet dataSet = new DataSet();
-            using (DbDataReader reader = cmd.ExecuteReader())
+            using (DbDataAdapter adapter = DbConnectionHelper.GetFactory().CreateDataAdapter())
             {
-                dataSet.Load(reader, LoadOption.OverwriteChanges, tableName);
+                adapter.SelectCommand = cmd;
+                adapter.Fill(dataSet, tableName);
             }
             return dataSet;
         }

@@ -10,11 +10,15 @@ namespace SqlServerStandIn;
 /// <summary>A result column as the SELECT list names it: its name, its inferred type, or a '*'.</summary>
 internal sealed record ColumnInfo(string Name, SqlType Type, bool Star);
 
+/// <summary>What a FROM name stands for: a table, or the columns of a derived table or CTE.</summary>
+internal sealed record Source(string Table, List<ColumnInfo> Columns);
+
 internal sealed class SqliteWriter
 {
     readonly Engine engine;
     readonly Scope scope;
-    readonly List<Dictionary<string, string>> tableScopes = new();
+    readonly List<Dictionary<string, Source>> tableScopes = new();
+    readonly Dictionary<string, List<ColumnInfo>> cteColumns = new(StringComparer.OrdinalIgnoreCase);
     readonly Dictionary<string, string> parameterNames = new(StringComparer.OrdinalIgnoreCase);
     public readonly Dictionary<string, object> Parameters = new();
     int hidden;
@@ -50,9 +54,15 @@ internal sealed class SqliteWriter
     {
         if (with == null || with.CommonTableExpressions.Count == 0) return string.Empty;
         return "WITH RECURSIVE " + string.Join(", ", with.CommonTableExpressions.Select(cte =>
-            Quote(cte.ExpressionName.Value)
-            + (cte.Columns.Count > 0 ? " (" + string.Join(", ", cte.Columns.Select(c => Quote(c.Value))) + ")" : string.Empty)
-            + " AS (" + Query(cte.QueryExpression, null) + ")")) + " ";
+        {
+            var columns = cteColumns[cte.ExpressionName.Value] = new List<ColumnInfo>();
+            string query = Query(cte.QueryExpression, columns);
+            if (cte.Columns.Count > 0)
+                cteColumns[cte.ExpressionName.Value] = cte.Columns.Select((c, i) => new ColumnInfo(c.Value, i < columns.Count ? columns[i].Type : null, false)).ToList();
+            return Quote(cte.ExpressionName.Value)
+                + (cte.Columns.Count > 0 ? " (" + string.Join(", ", cte.Columns.Select(c => Quote(c.Value))) + ")" : string.Empty)
+                + " AS (" + query + ")";
+        })) + " ";
     }
 
     public string Query(QueryExpression q, List<ColumnInfo> columns)
@@ -83,7 +93,7 @@ internal sealed class SqliteWriter
 
     string Spec(QuerySpecification s, List<ColumnInfo> columns)
     {
-        tableScopes.Add(new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase));
+        tableScopes.Add(new Dictionary<string, Source>(StringComparer.OrdinalIgnoreCase));
         try
         {
             bool forXml = s.ForClause is XmlForClause;
@@ -160,7 +170,7 @@ internal sealed class SqliteWriter
             case NamedTableReference named:
                 string table = named.SchemaObject.BaseIdentifier.Value;
                 string alias = named.Alias?.Value;
-                tableScopes[^1][alias ?? table] = table;
+                tableScopes[^1][alias ?? table] = new Source(cteColumns.ContainsKey(table) ? null : table, cteColumns.GetValueOrDefault(table));
                 return Quote(table) + (alias != null ? " AS " + Quote(alias) : string.Empty);
             case QualifiedJoin join:
                 string kind = join.QualifiedJoinType switch
@@ -177,8 +187,10 @@ internal sealed class SqliteWriter
             case JoinParenthesisTableReference paren:
                 return "(" + TableRef(paren.Join) + ")";
             case QueryDerivedTable derived when derived.Columns.Count == 0:
-                tableScopes[^1][derived.Alias.Value] = null;
-                return "(" + Query(derived.QueryExpression, null) + ") AS " + Quote(derived.Alias.Value);
+                var derivedColumns = new List<ColumnInfo>();
+                string query = Query(derived.QueryExpression, derivedColumns);
+                tableScopes[^1][derived.Alias.Value] = new Source(null, derivedColumns);
+                return "(" + query + ") AS " + Quote(derived.Alias.Value);
             default:
                 throw Unsupported(t);
         }
@@ -229,7 +241,7 @@ internal sealed class SqliteWriter
         UpdateSpecification spec = s.UpdateSpecification;
         if (spec.FromClause != null || spec.OutputClause != null || spec.OutputIntoClause != null || spec.TopRowFilter != null) throw Unsupported(spec);
         string table = TargetName(spec.Target);
-        tableScopes.Add(new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase) { [table] = table });
+        tableScopes.Add(new Dictionary<string, Source>(StringComparer.OrdinalIgnoreCase) { [table] = new Source(table, null) });
         var sets = spec.SetClauses.Select(clause =>
         {
             if (clause is not AssignmentSetClause set || set.Column == null || set.Variable != null) throw Unsupported(clause);
@@ -248,7 +260,7 @@ internal sealed class SqliteWriter
         DeleteSpecification spec = s.DeleteSpecification;
         if (spec.FromClause != null || spec.OutputClause != null || spec.OutputIntoClause != null || spec.TopRowFilter != null) throw Unsupported(spec);
         string table = TargetName(spec.Target);
-        tableScopes.Add(new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase) { [table] = table });
+        tableScopes.Add(new Dictionary<string, Source>(StringComparer.OrdinalIgnoreCase) { [table] = new Source(table, null) });
         string where = spec.WhereClause == null ? string.Empty : " WHERE " + Bool(spec.WhereClause.SearchCondition);
         tableScopes.RemoveAt(tableScopes.Count - 1);
         return Ctes(s.WithCtesAndXmlNamespaces) + "DELETE FROM " + Quote(table) + where;
@@ -430,10 +442,13 @@ internal sealed class SqliteWriter
                 var ids = c.MultiPartIdentifier.Identifiers;
                 string qualifier = ids.Count >= 2 ? ids[^2].Value : null;
                 for (int level = tableScopes.Count - 1; level >= 0; level--)
-                    foreach (var (alias, table) in tableScopes[level])
-                        if (table != null && (qualifier == null || string.Equals(alias, qualifier, StringComparison.OrdinalIgnoreCase))
-                            && engine.Column(table, ids[^1].Value) is TableColumn column)
-                            return column.Type;
+                    foreach (var (alias, source) in tableScopes[level])
+                    {
+                        if (qualifier != null && !string.Equals(alias, qualifier, StringComparison.OrdinalIgnoreCase)) continue;
+                        SqlType type = source.Table != null ? engine.Column(source.Table, ids[^1].Value)?.Type
+                            : source.Columns?.FirstOrDefault(col => string.Equals(col.Name, ids[^1].Value, StringComparison.OrdinalIgnoreCase))?.Type;
+                        if (type != null) return type;
+                    }
                 return null;
             case StringLiteral: return SqlType.NVarChar;
             case IntegerLiteral i: return long.Parse(i.Value, CultureInfo.InvariantCulture) is >= int.MinValue and <= int.MaxValue ? SqlType.Int : SqlType.BigInt;
@@ -474,7 +489,7 @@ internal sealed class SqliteWriter
 
     SqlType InferIn(QuerySpecification spec, ScalarExpression e)
     {
-        tableScopes.Add(new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase));
+        tableScopes.Add(new Dictionary<string, Source>(StringComparer.OrdinalIgnoreCase));
         try
         {
             if (spec.FromClause != null)

@@ -95,18 +95,5 @@ public sealed class StandInDataReader : DbDataReader
         return count;
     }
 
-    public override DataTable GetSchemaTable()
-    {
-        if (Set == null) return null;
-        var table = new DataTable("SchemaTable");
-        table.Columns.Add("ColumnName", typeof(string));
-        table.Columns.Add("ColumnOrdinal", typeof(int));
-        table.Columns.Add("DataType", typeof(Type));
-        table.Columns.Add("AllowDBNull", typeof(bool));
-        for (int i = 0; i < FieldCount; i++)
-            table.Rows.Add(GetName(i), i, GetFieldType(i), true);
-        return table;
-    }
-
     public override IEnumerator GetEnumerator() => new DbEnumerator(this);
 }

@@ -14,6 +14,11 @@ public sealed class StandInFactory : DbProviderFactory
     public override DbConnection CreateConnection() => new StandInConnection();
     public override DbCommand CreateCommand() => new StandInCommand();
     public override DbParameter CreateParameter() => new StandInParameter();
+    public override DbDataAdapter CreateDataAdapter() => new StandInDataAdapter();
+}
+
+public sealed class StandInDataAdapter : DbDataAdapter
+{
 }
 
 /// <summary>A connection to one database file; the connection string is "Data Source=&lt;file&gt;".</summary>
