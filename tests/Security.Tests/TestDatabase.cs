@@ -54,13 +54,19 @@ namespace Security.Tests
         /// <summary>Runs T-SQL on the test database, for rows that no provider writes.</summary>
         public void Execute(string sql)
         {
-            using (DbConnection connection = new StandInConnection(ConnectionString))
+            Scalar(ConnectionString, sql);
+        }
+
+        /// <summary>The first value that T-SQL gives on a database, for what no provider reads.</summary>
+        public static object Scalar(string connectionString, string sql)
+        {
+            using (DbConnection connection = new StandInConnection(connectionString))
             {
                 connection.Open();
                 using (DbCommand cmd = connection.CreateCommand())
                 {
                     cmd.CommandText = sql;
-                    cmd.ExecuteNonQuery();
+                    return cmd.ExecuteScalar();
                 }
             }
         }
