@@ -34,6 +34,7 @@ namespace Security.Tests
             Assert.Equal(new[] { 0, 2 }, roots.Select(c => c.ChildSystemCount));
             Assert.Equal(new[] { 4, 3 }, categories.GetSystemCategoryByParentID(1).Select(c => c.SystemCategoryId));
             Assert.Equal(2, categories.GetById(1L).ChildSystemCount);
+            Assert.Equal("行政", categories.GetById("2").CategoryNameCN);
 
             Assert.Equal(new[] { "HR", "OA" }, categories.GetConnectedSystemByCategoryId(1).Select(s => s.SystemCode));
             Assert.Equal("Office", categories.GetConnectedSystemByCategoryId(4).Single().SystemEnName);
@@ -47,6 +48,8 @@ namespace Security.Tests
             Assert.Equal(2, categories.DeleteSystemCategoryRel("OA"));
             Assert.Empty(categories.GetCategoryIDBySystemCode("OA"));
             Assert.Equal(new[] { "OA", "CRM" }, categories.GetRootConnectedSystem().Select(s => s.SystemCode));
+            categories.Delete(new SystemCategoryInfo { SystemCategoryId = 3 });
+            Assert.Equal(new[] { 1, 2, 4 }, categories.GetAll().Select(c => c.SystemCategoryId).OrderBy(id => id));
         }
 
         [Fact]
