@@ -10,8 +10,6 @@ internal static class Functions
     public static void Register(SqliteConnection db)
     {
         db.CreateFunction("tsql_add", (object a, object b) => Add(Clean(a), Clean(b)), isDeterministic: true);
-        db.CreateFunction("tsql_getdate", () => SqlType.FormatDate(DateTime.Now), isDeterministic: false);
-        db.CreateFunction("tsql_getutcdate", () => SqlType.FormatDate(DateTime.UtcNow), isDeterministic: false);
         db.CreateFunction("tsql_newid", () => Guid.NewGuid().ToString("D").ToUpperInvariant(), isDeterministic: false);
         db.CreateFunction("tsql_dateadd", (string part, object n, object date) =>
             Clean(n) == null || Clean(date) == null ? null : SqlType.FormatDate(DateAdd(part, Convert.ToInt64(n, CultureInfo.InvariantCulture), ToDate(date))),

@@ -17,6 +17,8 @@ internal sealed class SqliteWriter
     readonly List<Dictionary<string, string>> tableScopes = new();
     readonly Dictionary<string, string> parameterNames = new(StringComparer.OrdinalIgnoreCase);
     public readonly Dictionary<string, object> Parameters = new();
+    // GETDATE() and its kin are read once per statement, as SQL Server's runtime constants are.
+    readonly DateTime now = DateTime.Now, utcNow = DateTime.UtcNow;
     int hidden;
 
     public SqliteWriter(Engine engine, Scope scope)
@@ -329,7 +331,7 @@ internal sealed class SqliteWriter
             case ScalarSubquery sub:
                 return "(" + Query(sub.QueryExpression, null) + ")";
             case ParameterlessCall pc when pc.ParameterlessCallType == ParameterlessCallType.CurrentTimestamp:
-                return "tsql_getdate()";
+                return Bind("GETDATE()", SqlType.FormatDate(now));
             default:
                 throw Unsupported(e);
         }
@@ -342,6 +344,7 @@ internal sealed class SqliteWriter
     {
         ColumnReferenceExpression c => Last(c.MultiPartIdentifier),
         StringLiteral s => s.Value,
+        IdentifierLiteral i => i.Value,
         _ => throw Unsupported(e)
     };
 
@@ -354,8 +357,8 @@ internal sealed class SqliteWriter
         string distinct = f.UniqueRowFilter == UniqueRowFilter.Distinct ? "DISTINCT " : string.Empty;
         string call = name switch
         {
-            "GETDATE" or "SYSDATETIME" => "tsql_getdate()",
-            "GETUTCDATE" or "SYSUTCDATETIME" => "tsql_getutcdate()",
+            "GETDATE" or "SYSDATETIME" => Bind("GETDATE()", SqlType.FormatDate(now)),
+            "GETUTCDATE" or "SYSUTCDATETIME" => Bind("GETUTCDATE()", SqlType.FormatDate(utcNow)),
             "NEWID" => "tsql_newid()",
             "SCOPE_IDENTITY" => Bind("SCOPE_IDENTITY()", engine.GlobalVariable("@@IDENTITY")),
             "DATEADD" => $"tsql_dateadd('{PartName(args[0])}', {Arg(1)}, {Arg(2)})",
