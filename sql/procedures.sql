@@ -642,16 +642,7 @@ CREATE PROCEDURE [dbo].[AllowAccessSystemCode]
 AS
 BEGIN
     SET NOCOUNT ON;
-    IF ISNULL(@UserID, N'') = N'' BEGIN RETURN; END
-    IF EXISTS (SELECT 1 FROM TS_AuthInfo WHERE UserID = @UserID AND SystemCode = @SystemCode)
-    BEGIN
-        UPDATE TS_AuthInfo SET Enable = 1 WHERE UserID = @UserID AND SystemCode = @SystemCode;
-    END
-    ELSE
-    BEGIN
-        INSERT INTO TS_AuthInfo (SystemCode, OrgID, GroupID, PositionID, UserID, Enable)
-        VALUES (@SystemCode, 0, 0, 0, @UserID, 1);
-    END
+    EXEC UpdateUserByUserID @UserID = @UserID, @SystemCode = @SystemCode, @Enable = 1;
 END
 GO
 
@@ -662,16 +653,7 @@ CREATE PROCEDURE [dbo].[NoAccessSystemCode]
 AS
 BEGIN
     SET NOCOUNT ON;
-    IF ISNULL(@UserID, N'') = N'' BEGIN RETURN; END
-    IF EXISTS (SELECT 1 FROM TS_AuthInfo WHERE UserID = @UserID AND SystemCode = @SystemCode)
-    BEGIN
-        UPDATE TS_AuthInfo SET Enable = 0 WHERE UserID = @UserID AND SystemCode = @SystemCode;
-    END
-    ELSE
-    BEGIN
-        INSERT INTO TS_AuthInfo (SystemCode, OrgID, GroupID, PositionID, UserID, Enable)
-        VALUES (@SystemCode, 0, 0, 0, @UserID, 0);
-    END
+    EXEC UpdateUserByUserID @UserID = @UserID, @SystemCode = @SystemCode, @Enable = 0;
 END
 GO
 
