@@ -1,7 +1,5 @@
 using System;
-using System.Data.Common;
 using System.Linq;
-using SqlServerStandIn;
 using Xunit;
 using ZALNERA.SSO.Management.DAL.Models;
 using ZALNERA.SSO.Management.DAL.Providers;
@@ -29,19 +27,6 @@ namespace Security.Tests
             };
             messages.Add(m);
             return m;
-        }
-
-        static long Count(string connectionString, string sql)
-        {
-            using (DbConnection connection = new StandInConnection(connectionString))
-            {
-                connection.Open();
-                using (DbCommand cmd = connection.CreateCommand())
-                {
-                    cmd.CommandText = sql;
-                    return Convert.ToInt64(cmd.ExecuteScalar());
-                }
-            }
         }
 
         [Fact]
@@ -123,8 +108,8 @@ namespace Security.Tests
             string other = TestDatabase.Create();
             messages.Add("13800000001", "your code is 1234", other);
 
-            Assert.Equal(1, Count(other, "SELECT COUNT(*) FROM SMSMessage WHERE Receiver = '13800000001' AND Message = 'your code is 1234'"));
-            Assert.Equal(0, Count(database.ConnectionString, "SELECT COUNT(*) FROM SMSMessage"));
+            Assert.Equal(1, TestDatabase.Scalar(other, "SELECT COUNT(*) FROM SMSMessage WHERE Receiver = '13800000001' AND Message = 'your code is 1234'"));
+            Assert.Equal(0, TestDatabase.Scalar(database.ConnectionString, "SELECT COUNT(*) FROM SMSMessage"));
         }
     }
 }
