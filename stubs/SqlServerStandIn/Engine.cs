@@ -40,8 +40,7 @@ internal sealed class Engine
     static readonly ConcurrentDictionary<string, TSqlScript> Parsed = new();
     readonly SqliteConnection db;
     readonly Dictionary<string, List<TableColumn>> tables = new(StringComparer.OrdinalIgnoreCase);
-    object scopeIdentity;
-    long rowCount;
+    public object ScopeIdentity { get; private set; }
 
     public readonly List<ResultSet> Results = new();
     public int RowsAffected { get; private set; } = -1;
@@ -181,10 +180,6 @@ CREATE TABLE IF NOT EXISTS __standin_identity (tbl TEXT PRIMARY KEY COLLATE NOCA
                 else if (test.ElseStatement != null)
                     Execute(test.ElseStatement, scope, source);
                 break;
-            case WhileStatement loop:
-                while (Test(loop.Predicate, scope))
-                    Execute(loop.Statement, scope, source);
-                break;
             case BeginEndBlockStatement block:
                 foreach (TSqlStatement inner in block.StatementList.Statements)
                     Execute(inner, scope, source);
@@ -201,11 +196,11 @@ CREATE TABLE IF NOT EXISTS __standin_identity (tbl TEXT PRIMARY KEY COLLATE NOCA
         }
     }
 
-    void Assign(Scope scope, string name, AssignmentKind kind, object value)
+    static void Assign(Scope scope, string name, AssignmentKind kind, object value)
     {
-        Variable variable = scope.Get(name);
         if (kind != AssignmentKind.Equals)
-            value = Scalar("SELECT " + SqliteWriter.Compound(kind, "@a", "@b"), new() { ["@a"] = variable.Value, ["@b"] = value });
+            throw new NotSupportedException($"The SQL Server stand-in does not support {kind} assignments.");
+        Variable variable = scope.Get(name);
         variable.Value = variable.Type.ToStorage(value);
     }
 
@@ -227,7 +222,6 @@ CREATE TABLE IF NOT EXISTS __standin_identity (tbl TEXT PRIMARY KEY COLLATE NOCA
             return;
         }
         List<object[]> rows = Rows(sql, writer.Parameters, out SqliteColumn[] sqlite);
-        rowCount = rows.Count;
         var result = new ResultSet { Names = new string[sqlite.Length], Types = new SqlType[sqlite.Length], Rows = new List<object[]>(rows.Count) };
         ColumnInfo[] listed = Align(columns, sqlite.Length);
         for (int i = 0; i < sqlite.Length; i++)
@@ -281,10 +275,9 @@ CREATE TABLE IF NOT EXISTS __standin_identity (tbl TEXT PRIMARY KEY COLLATE NOCA
             _ => writer.Delete((DeleteStatement)statement)
         };
         int changed = NonQuery(sql, writer.Parameters);
-        rowCount = changed;
         RowsAffected = Math.Max(RowsAffected, 0) + changed;
         if (table != null && changed > 0 && Columns(table).Any(c => c.Identity))
-            scopeIdentity = Scalar("SELECT last FROM __standin_identity WHERE tbl = @t", new() { ["@t"] = table });
+            ScopeIdentity = Scalar("SELECT last FROM __standin_identity WHERE tbl = @t", new() { ["@t"] = table });
     }
 
     void Exec(ExecuteSpecification spec, Scope scope)
@@ -384,14 +377,6 @@ CREATE TABLE IF NOT EXISTS __standin_identity (tbl TEXT PRIMARY KEY COLLATE NOCA
         var writer = new SqliteWriter(this, scope);
         return Scalar("SELECT CASE WHEN " + writer.Bool(b) + " THEN 1 ELSE 0 END", writer.Parameters) is long n && n == 1;
     }
-
-    public object GlobalVariable(string name) => name.ToUpperInvariant() switch
-    {
-        "@@ROWCOUNT" => rowCount,
-        "@@IDENTITY" => scopeIdentity,
-        "@@ERROR" or "@@TRANCOUNT" => 0L,
-        _ => throw new NotSupportedException($"The SQL Server stand-in does not know {name}.")
-    };
 
     // ---------------------------------------------------------------- tables
 

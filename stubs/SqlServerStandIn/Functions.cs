@@ -10,18 +10,15 @@ internal static class Functions
     public static void Register(SqliteConnection db)
     {
         db.CreateFunction("tsql_add", (object a, object b) => Add(Clean(a), Clean(b)), isDeterministic: true);
-        db.CreateFunction("tsql_newid", () => Guid.NewGuid().ToString("D").ToUpperInvariant(), isDeterministic: false);
         db.CreateFunction("tsql_dateadd", (string part, object n, object date) =>
             Clean(n) == null || Clean(date) == null ? null : SqlType.FormatDate(DateAdd(part, Convert.ToInt64(n, CultureInfo.InvariantCulture), ToDate(date))),
             isDeterministic: true);
         db.CreateFunction("tsql_datediff", (string part, object a, object b) =>
             Clean(a) == null || Clean(b) == null ? null : (object)DateDiff(part, ToDate(a), ToDate(b)), isDeterministic: true);
-        db.CreateFunction("tsql_datepart", (string part, object date) =>
-            Clean(date) == null ? null : (object)DatePart(part, ToDate(date)), isDeterministic: true);
         db.CreateFunction("tsql_stuff", (object s, object start, object length, object insert) =>
             Stuff(Clean(s), Clean(start), Clean(length), Clean(insert)), isDeterministic: true);
-        db.CreateFunction("tsql_convert", (string type, long length, object value, long style) =>
-            new SqlType(type, (int)length).ToStorage(Clean(value), (int)style), isDeterministic: true);
+        db.CreateFunction("tsql_convert", (string type, long length, object value) =>
+            new SqlType(type, (int)length).ToStorage(Clean(value)), isDeterministic: true);
     }
 
     static object Clean(object value) => value is DBNull ? null : value;
@@ -69,13 +66,6 @@ internal static class Functions
         "minute" => b.Ticks / TimeSpan.TicksPerMinute - a.Ticks / TimeSpan.TicksPerMinute,
         "second" => b.Ticks / TimeSpan.TicksPerSecond - a.Ticks / TimeSpan.TicksPerSecond,
         _ => b.Ticks / TimeSpan.TicksPerMillisecond - a.Ticks / TimeSpan.TicksPerMillisecond
-    };
-
-    static long DatePart(string part, DateTime d) => Part(part) switch
-    {
-        "year" => d.Year, "quarter" => (d.Month - 1) / 3 + 1, "month" => d.Month, "day" => d.Day,
-        "week" => CultureInfo.InvariantCulture.Calendar.GetWeekOfYear(d, CalendarWeekRule.FirstDay, DayOfWeek.Sunday),
-        "hour" => d.Hour, "minute" => d.Minute, "second" => d.Second, _ => d.Millisecond
     };
 
     /// <summary>STUFF(s, start, length, insert): NULL when start is outside the string.</summary>

@@ -88,7 +88,7 @@ internal sealed class SqlType
     };
 
     /// <summary>Converts a program value or a stored value to this type's storage form, as SQL Server converts.</summary>
-    public object ToStorage(object value, int style = 0)
+    public object ToStorage(object value)
     {
         if (value == null || value is DBNull) return null;
         switch (Kind)
@@ -138,7 +138,7 @@ internal sealed class SqlType
                 string text = value switch
                 {
                     string s => s,
-                    DateTime d => style == 23 ? d.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture) : FormatDate(d),
+                    DateTime d => FormatDate(d),
                     Guid g => g.ToString("D").ToUpperInvariant(),
                     bool b => b ? "1" : "0",
                     byte[] => throw Fail(value),

@@ -21,8 +21,8 @@ internal sealed class SqliteWriter
     readonly Dictionary<string, List<ColumnInfo>> cteColumns = new(StringComparer.OrdinalIgnoreCase);
     readonly Dictionary<string, string> parameterNames = new(StringComparer.OrdinalIgnoreCase);
     public readonly Dictionary<string, object> Parameters = new();
-    // GETDATE() and its kin are read once per statement, as SQL Server's runtime constants are.
-    readonly DateTime now = DateTime.Now, utcNow = DateTime.UtcNow;
+    // GETDATE() is read once per statement, as SQL Server's runtime constants are.
+    readonly DateTime now = DateTime.Now;
     int hidden;
 
     public SqliteWriter(Engine engine, Scope scope)
@@ -73,24 +73,16 @@ internal sealed class SqliteWriter
         {
             case QuerySpecification spec:
                 return Spec(spec, columns);
-            case BinaryQueryExpression binary:
-                string op = binary.BinaryQueryExpressionType switch
-                {
-                    BinaryQueryExpressionType.Union => binary.All ? "UNION ALL" : "UNION",
-                    BinaryQueryExpressionType.Except => "EXCEPT",
-                    _ => "INTERSECT"
-                };
-                return Member(binary.FirstQueryExpression, columns) + " " + op + " " + Member(binary.SecondQueryExpression, null)
-                    + OrderAndLimit(binary.OrderByClause, null, binary.OffsetClause);
-            case QueryParenthesisExpression paren:
-                return "SELECT * FROM (" + Query(paren.QueryExpression, columns) + ")" + OrderAndLimit(paren.OrderByClause, null, paren.OffsetClause);
+            case BinaryQueryExpression union when union.BinaryQueryExpressionType == BinaryQueryExpressionType.Union:
+                return Member(union.FirstQueryExpression, columns) + (union.All ? " UNION ALL " : " UNION ")
+                    + Member(union.SecondQueryExpression, null) + OrderAndLimit(union.OrderByClause, null);
             default:
                 throw Unsupported(q);
         }
     }
 
     string Member(QueryExpression q, List<ColumnInfo> columns) =>
-        q is QuerySpecification s && s.OrderByClause == null && s.TopRowFilter == null && s.OffsetClause == null
+        q is QuerySpecification s && s.OrderByClause == null && s.TopRowFilter == null
             ? Spec(s, columns) : "SELECT * FROM (" + Query(q, columns) + ")";
 
     string Spec(QuerySpecification s, List<ColumnInfo> columns)
@@ -109,8 +101,8 @@ internal sealed class SqliteWriter
             if (s.GroupByClause != null)
                 sql.Append(" GROUP BY ").Append(string.Join(", ", s.GroupByClause.GroupingSpecifications.Select(g =>
                     g is ExpressionGroupingSpecification e ? Expr(e.Expression) : throw Unsupported(g))));
-            if (s.HavingClause != null) sql.Append(" HAVING ").Append(Bool(s.HavingClause.SearchCondition));
-            sql.Append(OrderAndLimit(s.OrderByClause, s.TopRowFilter, s.OffsetClause));
+            if (s.HavingClause != null || s.OffsetClause != null) throw Unsupported(s);
+            sql.Append(OrderAndLimit(s.OrderByClause, s.TopRowFilter));
             // FOR XML PATH('') joins the rows' single value into one string.
             return forXml ? "SELECT group_concat(\"v\", '') FROM (" + sql + ")" : sql.ToString();
         }
@@ -148,7 +140,7 @@ internal sealed class SqliteWriter
         return string.Join(", ", parts);
     }
 
-    string OrderAndLimit(OrderByClause order, TopRowFilter top, OffsetClause offset)
+    string OrderAndLimit(OrderByClause order, TopRowFilter top)
     {
         var sql = new StringBuilder();
         if (order != null)
@@ -159,9 +151,6 @@ internal sealed class SqliteWriter
             if (top.Percent || top.WithTies) throw Unsupported(top);
             sql.Append(" LIMIT ").Append(Expr(top.Expression));
         }
-        else if (offset != null)
-            sql.Append(" LIMIT ").Append(offset.FetchExpression == null ? "-1" : Expr(offset.FetchExpression))
-               .Append(" OFFSET ").Append(Expr(offset.OffsetExpression));
         return sql.ToString();
     }
 
@@ -180,12 +169,10 @@ internal sealed class SqliteWriter
                     QualifiedJoinType.Inner => "INNER JOIN",
                     QualifiedJoinType.LeftOuter => "LEFT OUTER JOIN",
                     QualifiedJoinType.RightOuter => "RIGHT OUTER JOIN",
-                    _ => "FULL OUTER JOIN"
+                    _ => throw Unsupported(join)
                 };
                 // SQL Server's "A JOIN B JOIN C ON .. ON .." nests the second join; SQLite takes it in parentheses.
                 return TableRef(join.FirstTableReference) + " " + kind + " " + Nested(join.SecondTableReference) + " ON " + Bool(join.SearchCondition);
-            case UnqualifiedJoin cross when cross.UnqualifiedJoinType == UnqualifiedJoinType.CrossJoin:
-                return TableRef(cross.FirstTableReference) + " CROSS JOIN " + Nested(cross.SecondTableReference);
             case JoinParenthesisTableReference paren:
                 return "(" + TableRef(paren.Join) + ")";
             case QueryDerivedTable derived when derived.Columns.Count == 0:
@@ -204,7 +191,7 @@ internal sealed class SqliteWriter
         target is NamedTableReference n ? n.SchemaObject.BaseIdentifier.Value : throw Unsupported(target);
 
     string Converted(SqlType type, string expression) =>
-        $"tsql_convert('{type.Name}', {type.Length}, {expression}, 0)";
+        $"tsql_convert('{type.Name}', {type.Length}, {expression})";
 
     public string Insert(InsertStatement s, out string table)
     {
@@ -219,9 +206,7 @@ internal sealed class SqliteWriter
         sql.Append("INSERT INTO ").Append(Quote(table));
         switch (spec.InsertSource)
         {
-            case ValuesInsertSource values when values.IsDefaultValues:
-                return sql.Append(" DEFAULT VALUES").ToString();
-            case ValuesInsertSource values:
+            case ValuesInsertSource values when !values.IsDefaultValues:
                 sql.Append(" (").Append(string.Join(", ", targets.Select(c => Quote(c.Name)))).Append(") VALUES ");
                 sql.Append(string.Join(", ", values.RowValues.Select(row =>
                 {
@@ -246,11 +231,11 @@ internal sealed class SqliteWriter
         tableScopes.Add(new Dictionary<string, Source>(StringComparer.OrdinalIgnoreCase) { [table] = new Source(table, null) });
         var sets = spec.SetClauses.Select(clause =>
         {
-            if (clause is not AssignmentSetClause set || set.Column == null || set.Variable != null) throw Unsupported(clause);
+            if (clause is not AssignmentSetClause set || set.Column == null || set.Variable != null || set.AssignmentKind != AssignmentKind.Equals)
+                throw Unsupported(clause);
             string name = Last(set.Column.MultiPartIdentifier);
             TableColumn column = engine.Column(table, name) ?? throw new StandInException($"Invalid column name '{name}'.");
-            string value = Compound(set.AssignmentKind, Quote(name), Expr(set.NewValue));
-            return Quote(column.Name) + " = " + Converted(column.Type, value);
+            return Quote(column.Name) + " = " + Converted(column.Type, Expr(set.NewValue));
         }).ToList();
         string where = spec.WhereClause == null ? string.Empty : " WHERE " + Bool(spec.WhereClause.SearchCondition);
         tableScopes.RemoveAt(tableScopes.Count - 1);
@@ -268,16 +253,6 @@ internal sealed class SqliteWriter
         return Ctes(s.WithCtesAndXmlNamespaces) + "DELETE FROM " + Quote(table) + where;
     }
 
-    public static string Compound(AssignmentKind kind, string target, string value) => kind switch
-    {
-        AssignmentKind.Equals => value,
-        AssignmentKind.AddEquals => $"tsql_add({target}, {value})",
-        AssignmentKind.SubtractEquals => $"({target} - {value})",
-        AssignmentKind.MultiplyEquals => $"({target} * {value})",
-        AssignmentKind.DivideEquals => $"({target} / {value})",
-        _ => throw new NotSupportedException($"The SQL Server stand-in does not support {kind} assignments.")
-    };
-
     // ---------------------------------------------------------------- expressions
 
     public string Expr(ScalarExpression e)
@@ -288,27 +263,18 @@ internal sealed class SqliteWriter
                 if (c.ColumnType == ColumnType.Wildcard) return "*";
                 var ids = c.MultiPartIdentifier.Identifiers;
                 return ids.Count >= 2 ? Quote(ids[^2].Value) + "." + Quote(ids[^1].Value) : Quote(ids[0].Value);
-            case IntegerLiteral or NumericLiteral or RealLiteral or MoneyLiteral:
-                return ((Literal)e).Value;
+            case IntegerLiteral i:
+                return i.Value;
             case StringLiteral s:
                 return "'" + s.Value.Replace("'", "''") + "'";
             case NullLiteral:
                 return "NULL";
-            case BinaryLiteral b:
-                return "X'" + b.Value[2..] + "'";
             case VariableReference v:
                 return Bind(v.Name, scope.Get(v.Name).Value);
-            case GlobalVariableExpression g:
-                return Bind(g.Name, engine.GlobalVariable(g.Name));
             case ParenthesisExpression p:
                 return "(" + Expr(p.Expression) + ")";
-            case UnaryExpression u:
-                return u.UnaryExpressionType switch
-                {
-                    UnaryExpressionType.Negative => "(-" + Expr(u.Expression) + ")",
-                    UnaryExpressionType.BitwiseNot => "(~" + Expr(u.Expression) + ")",
-                    _ => Expr(u.Expression)
-                };
+            case UnaryExpression u when u.UnaryExpressionType == UnaryExpressionType.Negative:
+                return "(-" + Expr(u.Expression) + ")";
             case BinaryExpression b:
                 string l = Expr(b.FirstExpression), r = Expr(b.SecondExpression);
                 return b.BinaryExpressionType switch
@@ -317,40 +283,26 @@ internal sealed class SqliteWriter
                     BinaryExpressionType.Subtract => $"({l} - {r})",
                     BinaryExpressionType.Multiply => $"({l} * {r})",
                     BinaryExpressionType.Divide => $"({l} / {r})",
-                    BinaryExpressionType.Modulo => $"({l} % {r})",
-                    BinaryExpressionType.BitwiseAnd => $"({l} & {r})",
-                    BinaryExpressionType.BitwiseOr => $"({l} | {r})",
-                    _ => $"(({l} | {r}) - ({l} & {r}))"
+                    _ => throw Unsupported(b)
                 };
             case FunctionCall f:
                 return Function(f);
             case CastCall cast:
-                return Convert(SqlType.From(cast.DataType), Expr(cast.Parameter), null);
-            case ConvertCall convert:
-                return Convert(SqlType.From(convert.DataType), Expr(convert.Parameter), convert.Style);
+                return Converted(SqlType.From(cast.DataType), Expr(cast.Parameter));
             case SearchedCaseExpression sc:
                 return "CASE" + string.Concat(sc.WhenClauses.Select(w => " WHEN " + Bool(w.WhenExpression) + " THEN " + Expr(w.ThenExpression)))
                     + (sc.ElseExpression != null ? " ELSE " + Expr(sc.ElseExpression) : string.Empty) + " END";
             case SimpleCaseExpression sc:
                 return "CASE " + Expr(sc.InputExpression) + string.Concat(sc.WhenClauses.Select(w => " WHEN " + Expr(w.WhenExpression) + " THEN " + Expr(w.ThenExpression)))
                     + (sc.ElseExpression != null ? " ELSE " + Expr(sc.ElseExpression) : string.Empty) + " END";
-            case IIfCall iif:
-                return "CASE WHEN " + Bool(iif.Predicate) + " THEN " + Expr(iif.ThenExpression) + " ELSE " + Expr(iif.ElseExpression) + " END";
             case CoalesceExpression co:
                 return "coalesce(" + string.Join(", ", co.Expressions.Select(Expr)) + ")";
-            case NullIfExpression ni:
-                return "nullif(" + Expr(ni.FirstExpression) + ", " + Expr(ni.SecondExpression) + ")";
             case ScalarSubquery sub:
                 return "(" + Query(sub.QueryExpression, null) + ")";
-            case ParameterlessCall pc when pc.ParameterlessCallType == ParameterlessCallType.CurrentTimestamp:
-                return Bind("GETDATE()", SqlType.FormatDate(now));
             default:
                 throw Unsupported(e);
         }
     }
-
-    string Convert(SqlType type, string value, ScalarExpression style) =>
-        $"tsql_convert('{type.Name}', {type.Length}, {value}, {(style == null ? "0" : Expr(style))})";
 
     static string PartName(ScalarExpression e) => e switch
     {
@@ -366,32 +318,25 @@ internal sealed class SqliteWriter
         string name = f.FunctionName.Value.ToUpperInvariant();
         var args = f.Parameters;
         string Arg(int i) => Expr(args[i]);
-        string distinct = f.UniqueRowFilter == UniqueRowFilter.Distinct ? "DISTINCT " : string.Empty;
+        if (f.UniqueRowFilter == UniqueRowFilter.Distinct) throw Unsupported(f);
         string call = name switch
         {
-            "GETDATE" or "SYSDATETIME" => Bind("GETDATE()", SqlType.FormatDate(now)),
-            "GETUTCDATE" or "SYSUTCDATETIME" => Bind("GETUTCDATE()", SqlType.FormatDate(utcNow)),
-            "NEWID" => "tsql_newid()",
-            "SCOPE_IDENTITY" => Bind("SCOPE_IDENTITY()", engine.GlobalVariable("@@IDENTITY")),
+            "GETDATE" => Bind("GETDATE()", SqlType.FormatDate(now)),
+            "SCOPE_IDENTITY" => Bind("SCOPE_IDENTITY()", engine.ScopeIdentity),
             "DATEADD" => $"tsql_dateadd('{PartName(args[0])}', {Arg(1)}, {Arg(2)})",
             "DATEDIFF" => $"tsql_datediff('{PartName(args[0])}', {Arg(1)}, {Arg(2)})",
-            "DATEPART" => $"tsql_datepart('{PartName(args[0])}', {Arg(1)})",
-            "YEAR" or "MONTH" or "DAY" => $"tsql_datepart('{name}', {Arg(0)})",
             "ISNULL" => $"ifnull({Arg(0)}, {Arg(1)})",
-            "LEN" => $"length(rtrim({Arg(0)}))",
-            "SUBSTRING" => $"substr({Arg(0)}, {Arg(1)}, {Arg(2)})",
-            "CHARINDEX" => args.Count == 2 ? $"instr(lower({Arg(1)}), lower({Arg(0)}))"
-                : $"CASE WHEN instr(lower(substr({Arg(1)}, {Arg(2)})), lower({Arg(0)})) = 0 THEN 0 ELSE instr(lower(substr({Arg(1)}, {Arg(2)})), lower({Arg(0)})) + {Arg(2)} - 1 END",
+            "CHARINDEX" => $"instr(lower({Arg(1)}), lower({Arg(0)}))",
             "LEFT" => $"substr({Arg(0)}, 1, {Arg(1)})",
-            "RIGHT" => $"CASE WHEN {Arg(1)} >= length({Arg(0)}) THEN {Arg(0)} ELSE substr({Arg(0)}, -({Arg(1)})) END",
             "STUFF" => $"tsql_stuff({Arg(0)}, {Arg(1)}, {Arg(2)}, {Arg(3)})",
-            "COUNT" or "COUNT_BIG" => "count(" + distinct + string.Join(", ", args.Select(Expr)) + ")",
-            _ => name.ToLowerInvariant() + "(" + distinct + string.Join(", ", args.Select(Expr)) + ")"
+            "COUNT" or "MAX" or "MIN" or "SUM" or "LTRIM" or "RTRIM" or "REPLACE" or "ROW_NUMBER" =>
+                name.ToLowerInvariant() + "(" + string.Join(", ", args.Select(Expr)) + ")",
+            _ => throw Unsupported(f)
         };
         if (f.OverClause == null) return call;
         var over = new List<string>();
         if (f.OverClause.Partitions.Count > 0) over.Add("PARTITION BY " + string.Join(", ", f.OverClause.Partitions.Select(Expr)));
-        if (f.OverClause.OrderByClause != null) over.Add(OrderAndLimit(f.OverClause.OrderByClause, null, null).Trim());
+        if (f.OverClause.OrderByClause != null) over.Add(OrderAndLimit(f.OverClause.OrderByClause, null).Trim());
         return call + " OVER (" + string.Join(" ", over) + ")";
     }
 
@@ -421,9 +366,6 @@ internal sealed class SqliteWriter
             case InPredicate inP:
                 string list = inP.Subquery != null ? Query(inP.Subquery.QueryExpression, null) : string.Join(", ", inP.Values.Select(Expr));
                 return "(" + Expr(inP.Expression) + (inP.NotDefined ? " NOT IN (" : " IN (") + list + "))";
-            case LikePredicate like:
-                return "(" + Expr(like.FirstExpression) + (like.NotDefined ? " NOT LIKE " : " LIKE ") + Expr(like.SecondExpression)
-                    + (like.EscapeExpression != null ? " ESCAPE " + Expr(like.EscapeExpression) : string.Empty) + ")";
             case ExistsPredicate exists:
                 return "(EXISTS (" + Query(exists.Subquery.QueryExpression, null) + "))";
             case BooleanTernaryExpression between:
@@ -455,18 +397,13 @@ internal sealed class SqliteWriter
                 return null;
             case StringLiteral: return SqlType.NVarChar;
             case IntegerLiteral i: return long.Parse(i.Value, CultureInfo.InvariantCulture) is >= int.MinValue and <= int.MaxValue ? SqlType.Int : SqlType.BigInt;
-            case NumericLiteral or MoneyLiteral: return SqlType.Decimal;
-            case RealLiteral: return SqlType.Float;
             case VariableReference v: return scope.Get(v.Name).Type;
             case ParenthesisExpression p: return Infer(p.Expression);
             case UnaryExpression u: return Infer(u.Expression);
             case CastCall cast: return SqlType.From(cast.DataType);
-            case ConvertCall convert: return SqlType.From(convert.DataType);
             case SearchedCaseExpression sc: return sc.WhenClauses.Select(w => Infer(w.ThenExpression)).Append(sc.ElseExpression == null ? null : Infer(sc.ElseExpression)).FirstOrDefault(t => t != null);
             case SimpleCaseExpression sc: return sc.WhenClauses.Select(w => Infer(w.ThenExpression)).Append(sc.ElseExpression == null ? null : Infer(sc.ElseExpression)).FirstOrDefault(t => t != null);
-            case IIfCall iif: return Infer(iif.ThenExpression) ?? Infer(iif.ElseExpression);
             case CoalesceExpression co: return co.Expressions.Select(Infer).FirstOrDefault(t => t != null);
-            case NullIfExpression ni: return Infer(ni.FirstExpression);
             case ScalarSubquery sub:
                 return sub.QueryExpression is QuerySpecification spec && spec.SelectElements.Count == 1 && spec.SelectElements[0] is SelectScalarExpression inner
                     ? (spec.ForClause != null ? SqlType.NVarChar : InferIn(spec, inner.Expression)) : null;
@@ -476,16 +413,14 @@ internal sealed class SqliteWriter
             case FunctionCall f:
                 return f.FunctionName.Value.ToUpperInvariant() switch
                 {
-                    "COUNT" or "LEN" or "CHARINDEX" or "DATEDIFF" or "DATEPART" or "YEAR" or "MONTH" or "DAY" => SqlType.Int,
-                    "COUNT_BIG" or "ROW_NUMBER" or "RANK" or "DENSE_RANK" => SqlType.BigInt,
-                    "GETDATE" or "GETUTCDATE" or "SYSDATETIME" or "SYSUTCDATETIME" or "DATEADD" => SqlType.DateTime2,
-                    "NEWID" => SqlType.UniqueIdentifier,
+                    "COUNT" or "CHARINDEX" or "DATEDIFF" => SqlType.Int,
+                    "ROW_NUMBER" => SqlType.BigInt,
+                    "GETDATE" or "DATEADD" => SqlType.DateTime2,
                     "SCOPE_IDENTITY" => SqlType.Decimal,
-                    "LTRIM" or "RTRIM" or "STUFF" or "SUBSTRING" or "REPLACE" or "LEFT" or "RIGHT" or "UPPER" or "LOWER" => SqlType.NVarChar,
-                    "ISNULL" or "MAX" or "MIN" or "SUM" or "AVG" or "ABS" or "ROUND" => f.Parameters.Count > 0 ? Infer(f.Parameters[0]) : null,
+                    "LTRIM" or "RTRIM" or "STUFF" or "REPLACE" or "LEFT" => SqlType.NVarChar,
+                    "ISNULL" or "MAX" or "MIN" or "SUM" => Infer(f.Parameters[0]),
                     _ => null
                 };
-            case ParameterlessCall: return SqlType.DateTime2;
             default: return null;
         }
     }
