@@ -16,12 +16,13 @@ namespace Security.Tests
     {
         static TestDatabase()
         {
-            DbProviderFactories.RegisterFactory("System.Data.SqlClient", StandInFactory.Instance);
+            Register();
         }
 
-        /// <summary>Makes sure the stand-in is registered, for tests that need no database.</summary>
+        /// <summary>Registers the stand-in, as the program does before it creates a provider.</summary>
         public static void Register()
         {
+            DbProviderFactories.RegisterFactory("System.Data.SqlClient", StandInFactory.Instance);
         }
 
         public TestDatabase()
