@@ -389,19 +389,17 @@ AS
 BEGIN
     SET NOCOUNT ON;
     WITH Sub AS (
-        SELECT OrgID, 0 AS Lvl FROM TF_Organization WHERE OrgID = @OrgID
+        SELECT OrgID FROM TF_Organization WHERE OrgID = @OrgID
         UNION ALL
-        SELECT o.OrgID, s.Lvl + 1 FROM TF_Organization o INNER JOIN Sub s ON o.ParentOrgID = s.OrgID
-        WHERE o.OrgID <> o.ParentOrgID AND s.Lvl < 50
+        SELECT o.OrgID FROM TF_Organization o INNER JOIN Sub s ON o.ParentOrgID = s.OrgID
     )
     DELETE FROM TS_AuthInfo WHERE SystemCode = @SystemCode AND OrgID IN (SELECT OrgID FROM Sub);
     IF @Enable = 1
     BEGIN
         WITH Sub AS (
-            SELECT OrgID, 0 AS Lvl FROM TF_Organization WHERE OrgID = @OrgID
+            SELECT OrgID FROM TF_Organization WHERE OrgID = @OrgID
             UNION ALL
-            SELECT o.OrgID, s.Lvl + 1 FROM TF_Organization o INNER JOIN Sub s ON o.ParentOrgID = s.OrgID
-            WHERE o.OrgID <> o.ParentOrgID AND s.Lvl < 50
+            SELECT o.OrgID FROM TF_Organization o INNER JOIN Sub s ON o.ParentOrgID = s.OrgID
         )
         INSERT INTO TS_AuthInfo (SystemCode, OrgID, GroupID, PositionID, UserID, Enable)
         SELECT @SystemCode, o.OrgID, 0, 0, N'', 1 FROM TF_Organization o
@@ -453,7 +451,6 @@ BEGIN
         SELECT OrgID, ParentOrgID, 0 AS Lvl FROM TF_Organization WHERE OrgID = @OrgID
         UNION ALL
         SELECT o.OrgID, o.ParentOrgID, u.Lvl + 1 FROM TF_Organization o INNER JOIN Up u ON o.OrgID = u.ParentOrgID
-        WHERE u.ParentOrgID <> u.OrgID AND u.Lvl < 50
     )
     SELECT o.OrgID, o.OrgName, o.ParentOrgID, o.FullPath
     FROM TF_Organization o
@@ -473,7 +470,6 @@ BEGIN
         WHERE OrgID IN (SELECT OrgID FROM TF_UserOrg WHERE UserID = @UserID)
         UNION ALL
         SELECT o.OrgID, o.ParentOrgID, u.Lvl + 1 FROM TF_Organization o INNER JOIN Up u ON o.OrgID = u.ParentOrgID
-        WHERE u.ParentOrgID <> u.OrgID AND u.Lvl < 50
     )
     SELECT o.OrgID, o.OrgName, o.ParentOrgID, o.FullPath
     FROM TF_Organization o
