@@ -101,13 +101,15 @@ CREATE TABLE IF NOT EXISTS __standin_identity (tbl TEXT PRIMARY KEY COLLATE NOCA
         return script;
     });
 
-    void RunScript(string sql, Scope scope)
+    void RunScript(string sql, Scope scope) => Run(Parse(sql).Batches.SelectMany(b => b.Statements), scope, sql);
+
+    /// <summary>Runs statements until their end or a RETURN.</summary>
+    void Run(IEnumerable<TSqlStatement> statements, Scope scope, string source)
     {
         try
         {
-            foreach (TSqlBatch batch in Parse(sql).Batches)
-                foreach (TSqlStatement statement in batch.Statements)
-                    Execute(statement, scope, sql);
+            foreach (TSqlStatement statement in statements)
+                Execute(statement, scope, source);
         }
         catch (ReturnSignal)
         {
@@ -133,14 +135,7 @@ CREATE TABLE IF NOT EXISTS __standin_identity (tbl TEXT PRIMARY KEY COLLATE NOCA
                 : throw new StandInException($"Procedure or function '{name}' expects parameter '{parameterName}', which was not supplied.");
             scope.Declare(parameterName, type, type.ToStorage(value));
         }
-        try
-        {
-            foreach (TSqlStatement statement in procedure.StatementList.Statements)
-                Execute(statement, scope, body);
-        }
-        catch (ReturnSignal)
-        {
-        }
+        Run(procedure.StatementList.Statements, scope, body);
         return scope;
     }
 
@@ -320,10 +315,9 @@ CREATE TABLE IF NOT EXISTS __standin_identity (tbl TEXT PRIMARY KEY COLLATE NOCA
         {
             foreach (string definition in SplitDefinitions(Text(Evaluate(parameters[1].ParameterValue, scope))))
             {
-                Match m = Regex.Match(definition, @"^(@\w+)\s+(\w+)\s*(?:\(\s*(\w+)[^)]*\))?(?:\s+(?:OUTPUT|OUT))?$", RegexOptions.IgnoreCase);
+                Match m = Regex.Match(definition, @"^(@\w+)\s+(.+?)(?:\s+(?:OUTPUT|OUT))?$", RegexOptions.IgnoreCase);
                 if (!m.Success) throw new StandInException($"Incorrect parameter definition '{definition}'.");
-                int length = !m.Groups[3].Success ? 0 : m.Groups[3].Value.Equals("MAX", StringComparison.OrdinalIgnoreCase) ? -1 : int.Parse(m.Groups[3].Value, CultureInfo.InvariantCulture);
-                inner.Declare(m.Groups[1].Value, new SqlType(m.Groups[2].Value, length), null);
+                inner.Declare(m.Groups[1].Value, SqlType.Parse(m.Groups[2].Value), null);
                 declared.Add(m.Groups[1].Value);
             }
         }
@@ -448,8 +442,7 @@ END", new());
             while (reader.Read())
             {
                 string name = reader.GetString(0);
-                columns.Add(new TableColumn(name, SqlType.FromDeclaration(reader.GetString(1)) ?? new SqlType(reader.GetString(1)),
-                    string.Equals(name, identity, StringComparison.OrdinalIgnoreCase)));
+                columns.Add(new TableColumn(name, SqlType.Parse(reader.GetString(1)), string.Equals(name, identity, StringComparison.OrdinalIgnoreCase)));
             }
         }
         if (columns.Count == 0) throw new StandInException($"Invalid object name '{table}'.");

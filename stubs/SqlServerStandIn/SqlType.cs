@@ -63,19 +63,25 @@ internal sealed class SqlType
         return new SqlType(name, name.ToUpperInvariant() is "DECIMAL" or "NUMERIC" or "FLOAT" ? 0 : length);
     }
 
-    /// <summary>A declared type as SQLite reports it ("NVARCHAR(50)"); null when it is none of SQL Server's.</summary>
-    public static SqlType FromDeclaration(string declared)
+    /// <summary>A type written as text ("NVARCHAR(50)", "NVARCHAR(MAX)", "INT").</summary>
+    public static SqlType Parse(string declared)
     {
-        if (string.IsNullOrEmpty(declared)) return null;
         int paren = declared.IndexOf('(');
         string name = (paren < 0 ? declared : declared[..paren]).Trim();
         int length = 0;
         if (paren > 0)
         {
             string arg = declared[(paren + 1)..].TrimEnd(')').Split(',')[0].Trim();
-            length = int.TryParse(arg, out int n) ? n : 0;
+            length = arg.Equals("MAX", StringComparison.OrdinalIgnoreCase) ? -1 : int.TryParse(arg, out int n) ? n : 0;
         }
-        var type = new SqlType(name, length);
+        return new SqlType(name, length);
+    }
+
+    /// <summary>A declared type as SQLite reports it; null when it is none of SQL Server's.</summary>
+    public static SqlType FromDeclaration(string declared)
+    {
+        if (string.IsNullOrEmpty(declared)) return null;
+        SqlType type = Parse(declared);
         return type.Kind == TypeKind.Variant || type.Name is "INTEGER" or "TEXT" or "REAL" ? null : type;
     }
 

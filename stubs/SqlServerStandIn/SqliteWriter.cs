@@ -19,6 +19,7 @@ internal sealed class SqliteWriter
     readonly Scope scope;
     readonly List<Dictionary<string, Source>> tableScopes = new();
     readonly Dictionary<string, List<ColumnInfo>> cteColumns = new(StringComparer.OrdinalIgnoreCase);
+    readonly Dictionary<ScalarSubquery, SqlType> subqueryTypes = new();
     readonly Dictionary<string, string> parameterNames = new(StringComparer.OrdinalIgnoreCase);
     public readonly Dictionary<string, object> Parameters = new();
     // GETDATE() is read once per statement, as SQL Server's runtime constants are.
@@ -97,7 +98,7 @@ internal sealed class SqliteWriter
             if (s.UniqueRowFilter == UniqueRowFilter.Distinct) sql.Append("DISTINCT ");
             sql.Append(forXml ? Expr(((SelectScalarExpression)s.SelectElements.Single()).Expression) + " AS \"v\"" : Elements(s.SelectElements, columns));
             sql.Append(from);
-            if (s.WhereClause != null) sql.Append(" WHERE ").Append(Bool(s.WhereClause.SearchCondition));
+            sql.Append(Where(s.WhereClause));
             if (s.GroupByClause != null)
                 sql.Append(" GROUP BY ").Append(string.Join(", ", s.GroupByClause.GroupingSpecifications.Select(g =>
                     g is ExpressionGroupingSpecification e ? Expr(e.Expression) : throw Unsupported(g))));
@@ -190,6 +191,27 @@ internal sealed class SqliteWriter
     static string TargetName(TableReference target) =>
         target is NamedTableReference n ? n.SchemaObject.BaseIdentifier.Value : throw Unsupported(target);
 
+    /// <summary>The table an UPDATE or DELETE changes; no FROM, OUTPUT or TOP is taken.</summary>
+    static string TargetName(UpdateDeleteSpecificationBase spec) =>
+        spec.FromClause != null || spec.OutputClause != null || spec.OutputIntoClause != null || spec.TopRowFilter != null
+            ? throw Unsupported(spec) : TargetName(spec.Target);
+
+    /// <summary>Writes with the target table's columns in scope.</summary>
+    string InTable(string table, Func<string> write)
+    {
+        tableScopes.Add(new Dictionary<string, Source>(StringComparer.OrdinalIgnoreCase) { [table] = new Source(table, null) });
+        try
+        {
+            return write();
+        }
+        finally
+        {
+            tableScopes.RemoveAt(tableScopes.Count - 1);
+        }
+    }
+
+    string Where(WhereClause where) => where == null ? string.Empty : " WHERE " + Bool(where.SearchCondition);
+
     string Converted(SqlType type, string expression) =>
         $"tsql_convert('{type.Name}', {type.Length}, {expression})";
 
@@ -226,31 +248,21 @@ internal sealed class SqliteWriter
     public string Update(UpdateStatement s)
     {
         UpdateSpecification spec = s.UpdateSpecification;
-        if (spec.FromClause != null || spec.OutputClause != null || spec.OutputIntoClause != null || spec.TopRowFilter != null) throw Unsupported(spec);
-        string table = TargetName(spec.Target);
-        tableScopes.Add(new Dictionary<string, Source>(StringComparer.OrdinalIgnoreCase) { [table] = new Source(table, null) });
-        var sets = spec.SetClauses.Select(clause =>
+        string table = TargetName(spec);
+        return Ctes(s.WithCtesAndXmlNamespaces) + "UPDATE " + Quote(table) + " SET " + InTable(table, () => string.Join(", ", spec.SetClauses.Select(clause =>
         {
             if (clause is not AssignmentSetClause set || set.Column == null || set.Variable != null || set.AssignmentKind != AssignmentKind.Equals)
                 throw Unsupported(clause);
             string name = Last(set.Column.MultiPartIdentifier);
             TableColumn column = engine.Column(table, name) ?? throw new StandInException($"Invalid column name '{name}'.");
             return Quote(column.Name) + " = " + Converted(column.Type, Expr(set.NewValue));
-        }).ToList();
-        string where = spec.WhereClause == null ? string.Empty : " WHERE " + Bool(spec.WhereClause.SearchCondition);
-        tableScopes.RemoveAt(tableScopes.Count - 1);
-        return Ctes(s.WithCtesAndXmlNamespaces) + "UPDATE " + Quote(table) + " SET " + string.Join(", ", sets) + where;
+        })) + Where(spec.WhereClause));
     }
 
     public string Delete(DeleteStatement s)
     {
-        DeleteSpecification spec = s.DeleteSpecification;
-        if (spec.FromClause != null || spec.OutputClause != null || spec.OutputIntoClause != null || spec.TopRowFilter != null) throw Unsupported(spec);
-        string table = TargetName(spec.Target);
-        tableScopes.Add(new Dictionary<string, Source>(StringComparer.OrdinalIgnoreCase) { [table] = new Source(table, null) });
-        string where = spec.WhereClause == null ? string.Empty : " WHERE " + Bool(spec.WhereClause.SearchCondition);
-        tableScopes.RemoveAt(tableScopes.Count - 1);
-        return Ctes(s.WithCtesAndXmlNamespaces) + "DELETE FROM " + Quote(table) + where;
+        string table = TargetName(s.DeleteSpecification);
+        return Ctes(s.WithCtesAndXmlNamespaces) + "DELETE FROM " + Quote(table) + InTable(table, () => Where(s.DeleteSpecification.WhereClause));
     }
 
     // ---------------------------------------------------------------- expressions
@@ -298,7 +310,10 @@ internal sealed class SqliteWriter
             case CoalesceExpression co:
                 return "coalesce(" + string.Join(", ", co.Expressions.Select(Expr)) + ")";
             case ScalarSubquery sub:
-                return "(" + Query(sub.QueryExpression, null) + ")";
+                var columns = new List<ColumnInfo>();
+                string query = Query(sub.QueryExpression, columns);
+                subqueryTypes[sub] = columns.Count == 1 ? columns[0].Type : null;
+                return "(" + query + ")";
             default:
                 throw Unsupported(e);
         }
@@ -405,8 +420,8 @@ internal sealed class SqliteWriter
             case SimpleCaseExpression sc: return sc.WhenClauses.Select(w => Infer(w.ThenExpression)).Append(sc.ElseExpression == null ? null : Infer(sc.ElseExpression)).FirstOrDefault(t => t != null);
             case CoalesceExpression co: return co.Expressions.Select(Infer).FirstOrDefault(t => t != null);
             case ScalarSubquery sub:
-                return sub.QueryExpression is QuerySpecification spec && spec.SelectElements.Count == 1 && spec.SelectElements[0] is SelectScalarExpression inner
-                    ? (spec.ForClause != null ? SqlType.NVarChar : InferIn(spec, inner.Expression)) : null;
+                // Typed when Expr wrote it, with its own FROM in scope.
+                return sub.QueryExpression.ForClause != null ? SqlType.NVarChar : subqueryTypes.GetValueOrDefault(sub);
             case BinaryExpression b:
                 SqlType l = Infer(b.FirstExpression), r = Infer(b.SecondExpression);
                 return b.BinaryExpressionType == BinaryExpressionType.Add && (l?.IsText == true || r?.IsText == true) ? SqlType.NVarChar : l ?? r;
@@ -422,21 +437,6 @@ internal sealed class SqliteWriter
                     _ => null
                 };
             default: return null;
-        }
-    }
-
-    SqlType InferIn(QuerySpecification spec, ScalarExpression e)
-    {
-        tableScopes.Add(new Dictionary<string, Source>(StringComparer.OrdinalIgnoreCase));
-        try
-        {
-            if (spec.FromClause != null)
-                foreach (var t in spec.FromClause.TableReferences) TableRef(t);
-            return Infer(e);
-        }
-        finally
-        {
-            tableScopes.RemoveAt(tableScopes.Count - 1);
         }
     }
 }
