@@ -49,11 +49,6 @@ namespace ZALNERA.SSO.Management.Common
             get { return m_Connection != null && m_Connection.State == ConnectionState.Open; }
         }
 
-        public DbConnection Connection
-        {
-            get { return m_Connection; }
-        }
-
         public DbCommand CreateTextCommand(string commandText)
         {
             DbCommand cmd = m_Connection.CreateCommand();

@@ -1,3 +1,4 @@
+using System;
 using System.Data;
 using System.Data.Common;
 using ZALNERA.SSO.Utility;
@@ -9,12 +10,21 @@ namespace ZALNERA.SSO.Management.Common
     /// </summary>
     public static class DbHelperSQL
     {
-        private static DbConnection Open()
+        /// <summary>
+        /// Runs one command on a new connection to the default database.
+        /// </summary>
+        private static T Execute<T>(string commandText, Func<DbCommand, T> action)
         {
-            DbConnection connection = DbConnectionHelper.GetFactory().CreateConnection();
-            connection.ConnectionString = ConfigSettings.GetAppSetting("SSOConnectionString");
-            connection.Open();
-            return connection;
+            using (DbConnection connection = DbConnectionHelper.GetFactory().CreateConnection())
+            {
+                connection.ConnectionString = ConfigSettings.GetAppSetting("SSOConnectionString");
+                connection.Open();
+                using (DbCommand cmd = connection.CreateCommand())
+                {
+                    cmd.CommandText = commandText;
+                    return action(cmd);
+                }
+            }
         }
 
         /// <summary>
@@ -22,12 +32,7 @@ namespace ZALNERA.SSO.Management.Common
         /// </summary>
         public static int ExecuteSql(string SQLString)
         {
-            using (DbConnection connection = Open())
-            using (DbCommand cmd = connection.CreateCommand())
-            {
-                cmd.CommandText = SQLString;
-                return cmd.ExecuteNonQuery();
-            }
+            return Execute(SQLString, cmd => cmd.ExecuteNonQuery());
         }
 
         /// <summary>
@@ -35,12 +40,7 @@ namespace ZALNERA.SSO.Management.Common
         /// </summary>
         public static DataSet Query(string SQLString)
         {
-            using (DbConnection connection = Open())
-            using (DbCommand cmd = connection.CreateCommand())
-            {
-                cmd.CommandText = SQLString;
-                return Fill(cmd, "ds");
-            }
+            return Execute(SQLString, cmd => Fill(cmd, "ds"));
         }
 
         /// <summary>
@@ -48,14 +48,9 @@ namespace ZALNERA.SSO.Management.Common
         /// </summary>
         public static bool Exists(string strSql)
         {
-            using (DbConnection connection = Open())
-            using (DbCommand cmd = connection.CreateCommand())
-            {
-                cmd.CommandText = strSql;
-                object obj = cmd.ExecuteScalar();
-                int cmdresult = (obj == null || obj == System.DBNull.Value) ? 0 : int.Parse(obj.ToString());
-                return cmdresult > 0;
-            }
+            object obj = Execute(strSql, cmd => cmd.ExecuteScalar());
+            int cmdresult = (obj == null || obj == DBNull.Value) ? 0 : int.Parse(obj.ToString());
+            return cmdresult > 0;
         }
 
         /// <summary>
@@ -63,17 +58,15 @@ namespace ZALNERA.SSO.Management.Common
         /// </summary>
         public static DataSet RunProcedure(string storedProcName, IDataParameter[] parameters, string tableName)
         {
-            using (DbConnection connection = Open())
-            using (DbCommand cmd = connection.CreateCommand())
+            return Execute(storedProcName, cmd =>
             {
-                cmd.CommandText = storedProcName;
                 cmd.CommandType = CommandType.StoredProcedure;
                 foreach (IDataParameter parameter in parameters)
                 {
                     cmd.Parameters.Add(parameter);
                 }
                 return Fill(cmd, tableName);
-            }
+            });
         }
 
         private static DataSet Fill(DbCommand cmd, string tableName)
