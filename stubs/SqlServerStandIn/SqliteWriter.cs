@@ -381,6 +381,10 @@ internal sealed class SqliteWriter
             case InPredicate inP:
                 string list = inP.Subquery != null ? Query(inP.Subquery.QueryExpression, null) : string.Join(", ", inP.Values.Select(Expr));
                 return "(" + Expr(inP.Expression) + (inP.NotDefined ? " NOT IN (" : " IN (") + list + "))";
+            case LikePredicate like:
+                // SQLite's LIKE, as SQL Server's default collation, compares without case.
+                return "(" + Expr(like.FirstExpression) + (like.NotDefined ? " NOT LIKE " : " LIKE ") + Expr(like.SecondExpression)
+                    + (like.EscapeExpression != null ? " ESCAPE " + Expr(like.EscapeExpression) : string.Empty) + ")";
             case ExistsPredicate exists:
                 return "(EXISTS (" + Query(exists.Subquery.QueryExpression, null) + "))";
             case BooleanTernaryExpression between:

@@ -44,10 +44,10 @@ INSERT INTO TS_AuthInfo (SystemCode, UserID, Enable) VALUES ('OA', 'u2', 1);");
             Assert.Equal(2, count);
             Assert.Equal("u4", twins.Single().UserID);
 
-            var bySql = users.GetUsersPageBySqlWhere("OrgID = 2", 2, 3, out count);
+            var bySql = users.GetUsersPageBySqlWhere("TUser.UserName LIKE N'user%'", 2, 3, out count);
             Assert.Equal(3, count);
-            Assert.Equal(new[] { "u3", "u4" }, bySql.Select(u => u.UserID));
-            Assert.Equal("u3@example.com", bySql[0].Email);
+            Assert.Equal(new[] { "u2", "u3" }, bySql.Select(u => u.UserID));
+            Assert.Equal("u2@example.com", bySql[0].Email);
         }
 
         [Fact]
