@@ -341,8 +341,7 @@ AND TF_UserMail.Email=@Email";
 
         /// <summary>
         /// One row per user, including users with no mailbox (mail columns null), and one row per
-        /// binding for users with several. The display names are not aliased here, unlike the other
-        /// reads, so they map to the columns' own names.
+        /// binding for users with several.
         /// </summary>
         public override List<UserMailInfo> GetAll()
         {
@@ -360,8 +359,8 @@ TF_UserMail.PinTag,
 TF_MailServer.ServerType, 
 TF_MailServer.Domain, 
 TF_MailServer.WebLoginUrl, 
-TF_MailServer.DisplayNameCN, 
-TF_MailServer.DisplayNameEN, 
+TF_MailServer.DisplayNameCN AS EmailDisplayNameCN, 
+TF_MailServer.DisplayNameEN AS EmailDisplayNameEN, 
 TF_MailServer.Description
 FROM TF_User 
 	LEFT OUTER JOIN TF_UserMail 

@@ -36,7 +36,10 @@ INSERT INTO TF_MailServer (ServerType, Domain, DisplayNameEN) VALUES (2, 'home.e
             UserMailInfo home = mails.GetById("zhang.san", "zs@home.example.com");
             Assert.Equal((false, 2, "home.example.com"), (home.IsMainMail, home.ServerType, home.Domain));
 
-            Assert.Equal(new[] { "li.si", "zhang.san", "zhang.san" }, mails.GetAll().Select(m => m.UserID).OrderBy(u => u));
+            var all = mails.GetAll();
+            Assert.Equal(new[] { "li.si", "zhang.san", "zhang.san" }, all.Select(m => m.UserID).OrderBy(u => u));
+            UserMailInfo listed = all.Single(m => m.Email == "zs@corp.example.com");
+            Assert.Equal(("公司邮箱", "Company mail"), (listed.EmailDisplayNameCN, listed.EmailDisplayNameEN));
             Assert.Equal(new[] { "corp.example.com", "home.example.com" }, mails.GetAllMailServer().Select(s => s.Domain));
 
             Assert.Equal(1, mails.Delete("zhang.san", "zs@home.example.com"));
