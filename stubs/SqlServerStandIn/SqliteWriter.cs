@@ -369,7 +369,12 @@ internal sealed class SqliteWriter
                     BooleanComparisonType.LessThanOrEqualTo or BooleanComparisonType.NotGreaterThan => "<=",
                     _ => "<>"
                 };
-                return "(" + Expr(c.FirstExpression) + " " + op + " " + Expr(c.SecondExpression) + ")";
+                string first = Expr(c.FirstExpression), second = Expr(c.SecondExpression);
+                // As SQL Server does, text compared with a number is converted to that number's type ('' is 0).
+                SqlType firstType = Infer(c.FirstExpression), secondType = Infer(c.SecondExpression);
+                if (firstType?.IsText == true && IsInteger(secondType)) first = Converted(secondType, first);
+                else if (secondType?.IsText == true && IsInteger(firstType)) second = Converted(firstType, second);
+                return "(" + first + " " + op + " " + second + ")";
             case BooleanBinaryExpression bin:
                 return "(" + Bool(bin.FirstExpression) + (bin.BinaryExpressionType == BooleanBinaryExpressionType.And ? " AND " : " OR ") + Bool(bin.SecondExpression) + ")";
             case BooleanNotExpression not:
@@ -396,6 +401,8 @@ internal sealed class SqliteWriter
     }
 
     // ---------------------------------------------------------------- types
+
+    static bool IsInteger(SqlType type) => type?.Kind is TypeKind.Int32 or TypeKind.Int64 or TypeKind.Int16 or TypeKind.Byte or TypeKind.Bool;
 
     /// <summary>The SQL Server type of an expression where it can be told from the text; else null.</summary>
     public SqlType Infer(ScalarExpression e)
