@@ -47,8 +47,8 @@ namespace ZALNERA.SSO.Management.DAL.Providers
     }
 
     /// <summary>
-    /// The WHERE clause matches on SystemCode alone. Every row that shares the entity's system code
-    /// receives these same OrgID, GroupID, PositionID, UserID and Enable values.
+    /// The WHERE clause matches the grant row on SystemCode, OrgID, GroupID, PositionID and UserID,
+    /// so only that grant receives the entity's Enable value; other grants of the system stay.
     /// </summary>
     public override void Update(AuthInfo entity)
     {
@@ -56,7 +56,7 @@ namespace ZALNERA.SSO.Management.DAL.Providers
       {
         if (!connectionHelper.HasConnection)
           return;
-        string str = string.Format("UPDATE TS_AuthInfo SET SystemCode = @SystemCode, OrgID= @OrgID , GroupID= @GroupID , PositionID= @PositionID , UserID= @UserID ,Enable=@Enable\r\n                    WHERE SystemCode = @SystemCode");
+        string str = string.Format("UPDATE TS_AuthInfo SET SystemCode = @SystemCode, OrgID= @OrgID , GroupID= @GroupID , PositionID= @PositionID , UserID= @UserID ,Enable=@Enable\r\n                    WHERE SystemCode = @SystemCode AND OrgID = @OrgID AND GroupID = @GroupID AND PositionID = @PositionID AND UserID = @UserID");
         using (DbCommand textCommand = connectionHelper.CreateTextCommand(str))
         {
           DbParameterCollection parameters = textCommand.Parameters;

@@ -33,12 +33,14 @@ namespace Security.Tests
             Assert.True(grants.ExistUser("wang.wu"));
             Assert.False(grants.ExistUser("nobody"));
 
-            grants.Update(new AuthInfo { SystemCode = "HR", GroupID = 4, Enable = true });
+            grants.Update(new AuthInfo { SystemCode = "OA", OrgID = 5, Enable = false });
+            oa = grants.GetAll().Where(g => g.SystemCode == "OA").OrderBy(g => g.OrgID).ToList();
+            Assert.Equal(new[] { ("wang.wu", true), ("", false) }, oa.Select(g => (g.UserID, g.Enable)));
             grants.Delete(new AuthInfo { SystemCode = "OA" });
             AuthInfo hr = grants.GetAll().Single(g => g.SystemCode == "HR" || g.SystemCode == "OA");
-            Assert.Equal(4, hr.GroupID);
-            Assert.Equal(0, hr.PositionID);
-            Assert.True(hr.Enable);
+            Assert.Equal(2, hr.GroupID);
+            Assert.Equal(3, hr.PositionID);
+            Assert.False(hr.Enable);
         }
 
         [Fact]
