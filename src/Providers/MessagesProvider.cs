@@ -209,15 +209,14 @@ namespace ZALNERA.SSO.Management.DAL.Providers
                                 result.Target = reader.IsDBNull(1) ? string.Empty : reader.GetString(1);
                                 result.Title = reader.IsDBNull(2) ? string.Empty : reader.GetString(2);
                                 result.Content = reader.IsDBNull(3) ? string.Empty : reader.GetString(3);
-                                // Unlike GetAll, these columns are read without null checks, so a
-                                // row with a null TargetTime or TryTimes throws here.
-                                result.Priority = reader.GetInt32(4);
-                                result.MessageType = reader.GetInt32(5);
+                                // As in GetAll, a null TargetTime becomes DateTime.MinValue.
+                                result.Priority = reader.IsDBNull(4) ? 0 : reader.GetInt32(4);
+                                result.MessageType = reader.IsDBNull(5) ? 0 : reader.GetInt32(5);
                                 result.CreateTime = reader.GetDateTime(6);
-                                result.TargetTime = reader.GetDateTime(7);
+                                result.TargetTime = reader.IsDBNull(7) ? DateTime.MinValue : reader.GetDateTime(7);
                                 result.SendTime = reader.GetDateTime(8);
-                                result.Status = reader.GetInt32(9);
-                                result.TryTimes = reader.GetInt32(10);
+                                result.Status = reader.IsDBNull(9) ? 0 : reader.GetInt32(9);
+                                result.TryTimes = reader.IsDBNull(10) ? 0 : reader.GetInt32(10);
                                 result.ErrorInfo = reader.IsDBNull(11) ? string.Empty : reader.GetString(11);
                             }
                         }

@@ -65,6 +65,7 @@ namespace Security.Tests
             var due = messages.GetAll();
             Assert.Equal(new[] { "unscheduled", "sms", "retried" }, due.Select(m => m.Title));
             Assert.Equal(DateTime.MinValue, due[0].TargetTime);
+            Assert.Equal(DateTime.MinValue, messages.GetById(due[0].MessageID.ToString()).TargetTime);
         }
 
         [Fact]
