@@ -212,9 +212,8 @@ END";
 
                 string tblName = "TF_UserBlock";
 
-                // Sort text with other characters falls back to UserID. An empty or null orderBy
-                // passes this check and leaves only the direction in sortOrder.
-                if (!string.IsNullOrEmpty(orderBy) && !Regex.IsMatch(orderBy, @"^[\w.\[\]]+$"))
+                // An empty or null orderBy, or sort text with other characters, falls back to UserID.
+                if (string.IsNullOrEmpty(orderBy) || !Regex.IsMatch(orderBy, @"^[\w.\[\]]+$"))
                 {
                     orderBy = "UserID";
                 }

@@ -434,8 +434,8 @@ LEFT OUTER JOIN TF_UserMail ON TF_UserMail.UserID = TF_User.UserID
 LEFT OUTER JOIN TF_MailServer ON TF_UserMail.MailServerId = TF_MailServer.ServerId";
 
                 // Known sort names are mapped to qualified columns, because the bare names would
-                // be ambiguous across the joined tables. This assumes orderBy is not null.
-                if (orderBy.Equals("UserID", StringComparison.CurrentCultureIgnoreCase))
+                // be ambiguous across the joined tables. A null or empty orderBy sorts by UserID.
+                if (string.IsNullOrEmpty(orderBy) || orderBy.Equals("UserID", StringComparison.CurrentCultureIgnoreCase))
                 {
                     orderBy = "TF_UserMail.UserID";
                 }

@@ -95,6 +95,7 @@ INSERT INTO TF_MailServer (ServerType, Domain, DisplayNameEN) VALUES (2, 'home.e
             Assert.Equal(new[] { "zs@corp.example.com", "o'zs@home.example.com" }, page.Select(m => m.Email));
             page = mails.GetAll(null, null, 0, "UserName", true, 2, 2, out count);
             Assert.Equal(new[] { "Zhang San" }, page.Select(m => m.EmployeeName).Distinct());
+            Assert.Equal("li.si", mails.GetAll(null, null, 0, null, true, 1, 1, out count).Single().UserID);
 
             page = mails.GetAll(null, null, 1, "MailServerId", true, 1, 10, out count);
             Assert.Equal(2, count);
