@@ -61,8 +61,8 @@ namespace ZALNERA.SSO.Management.DAL.Providers
                     {
                         DbParameterCollection parm = command.Parameters;
                         parm.Add(conn.CreateParameter("@SystemCode", entity.SystemCode ?? string.Empty));
-                        parm.Add(conn.CreateParameter("@SystemEnName", entity.SystemEnName.ToString()));
-                        parm.Add(conn.CreateParameter("@SystemChName", entity.SystemChName.ToString()));
+                        parm.Add(conn.CreateParameter("@SystemEnName", entity.SystemEnName ?? string.Empty));
+                        parm.Add(conn.CreateParameter("@SystemChName", entity.SystemChName ?? string.Empty));
                         parm.Add(conn.CreateParameter("@ShortName", entity.ShortName ?? string.Empty));
                         parm.Add(conn.CreateParameter("@SystemURL", entity.SystemURL ?? string.Empty));
                         parm.Add(conn.CreateParameter("@Display", entity.Display));
@@ -130,7 +130,7 @@ namespace ZALNERA.SSO.Management.DAL.Providers
                                 r.IsForbidden = reader.IsDBNull(7) || reader.GetBoolean(7);
                                 r.SystemType = reader.IsDBNull(8) ? 0 : reader.GetInt32(8);
                                 r.RootDirectory = reader.IsDBNull(9) ? string.Empty : reader.GetString(9);
-                                r.DefaultSystem = reader.IsDBNull(10) || reader.GetBoolean(10);
+                                r.DefaultSystem = !reader.IsDBNull(10) && reader.GetBoolean(10);
                                 r.WebIP = reader.IsDBNull(11) ? string.Empty : reader.GetString(11);
                                 r.IsClientLogoutBySSO = !reader.IsDBNull(12) && reader.GetBoolean(12);
                             }
@@ -194,7 +194,7 @@ namespace ZALNERA.SSO.Management.DAL.Providers
                     }
                     strsql += " Order By TS_ConnectedSystem.OrderIndex";
 
-                    using (DbCommand command = conn.CreateTextCommand(string.Format(strsql)))
+                    using (DbCommand command = conn.CreateTextCommand(strsql))
                     {
                         using (DbDataReader reader = command.ExecuteReader())
                         {

@@ -25,9 +25,9 @@ namespace Security.Tests
             Assert.True(oa.DefaultSystem);
             Assert.Equal(new[] { "HR", "OA", "CRM" }, systems.GetAll().Select(s => s.SystemCode));
 
-            systems.Update(new ConnectedSystem { SystemCode = "HR", SystemEnName = "Staff", SystemChName = "人事", OrderIndex = 4, SystemType = 2, IsForbidden = true, RootDirectory = "/hr" });
+            systems.Update(new ConnectedSystem { SystemCode = "HR", SystemEnName = "Staff", OrderIndex = 4, SystemType = 2, IsForbidden = true, RootDirectory = "/hr" });
             ConnectedSystem hr = systems.GetById("HR");
-            Assert.Equal("Staff", hr.SystemEnName);
+            Assert.Equal(("Staff", ""), (hr.SystemEnName, hr.SystemChName));
             Assert.True(hr.IsForbidden);
             Assert.False(hr.IsClientLogoutBySSO);
             Assert.Equal("/hr", hr.RootDirectory);
