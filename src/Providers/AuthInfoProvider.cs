@@ -35,12 +35,12 @@ namespace ZALNERA.SSO.Management.DAL.Providers
         using (DbCommand textCommand = connectionHelper.CreateTextCommand(str))
         {
           DbParameterCollection parameters = textCommand.Parameters;
-          parameters.Add(connectionHelper.CreateParameter("@SystemCode", (object) (entity.SystemCode ?? string.Empty)));
-          parameters.Add(connectionHelper.CreateParameter("@OrgID", (object) entity.OrgID.ToString()));
-          parameters.Add(connectionHelper.CreateParameter("@GroupID", (object) entity.GroupID.ToString()));
-          parameters.Add(connectionHelper.CreateParameter("@PositionID", (object) entity.PositionID.ToString()));
-          parameters.Add(connectionHelper.CreateParameter("@UserID", (object) (entity.UserID ?? string.Empty)));
-          parameters.Add(connectionHelper.CreateParameter("@Enable", (object) entity.Enable));
+          parameters.Add(connectionHelper.CreateParameter("@SystemCode", entity.SystemCode ?? string.Empty));
+          parameters.Add(connectionHelper.CreateParameter("@OrgID", entity.OrgID.ToString()));
+          parameters.Add(connectionHelper.CreateParameter("@GroupID", entity.GroupID.ToString()));
+          parameters.Add(connectionHelper.CreateParameter("@PositionID", entity.PositionID.ToString()));
+          parameters.Add(connectionHelper.CreateParameter("@UserID", entity.UserID ?? string.Empty));
+          parameters.Add(connectionHelper.CreateParameter("@Enable", entity.Enable));
           textCommand.ExecuteNonQuery();
         }
       }
@@ -60,12 +60,12 @@ namespace ZALNERA.SSO.Management.DAL.Providers
         using (DbCommand textCommand = connectionHelper.CreateTextCommand(str))
         {
           DbParameterCollection parameters = textCommand.Parameters;
-          parameters.Add(connectionHelper.CreateParameter("@SystemCode", (object) (entity.SystemCode ?? string.Empty)));
-          parameters.Add(connectionHelper.CreateParameter("@OrgID", (object) entity.OrgID.ToString()));
-          parameters.Add(connectionHelper.CreateParameter("@GroupID", (object) entity.GroupID.ToString()));
-          parameters.Add(connectionHelper.CreateParameter("@PositionID", (object) entity.PositionID.ToString()));
-          parameters.Add(connectionHelper.CreateParameter("@UserID", (object) (entity.UserID ?? string.Empty)));
-          parameters.Add(connectionHelper.CreateParameter("@Enable", (object) entity.Enable));
+          parameters.Add(connectionHelper.CreateParameter("@SystemCode", entity.SystemCode ?? string.Empty));
+          parameters.Add(connectionHelper.CreateParameter("@OrgID", entity.OrgID.ToString()));
+          parameters.Add(connectionHelper.CreateParameter("@GroupID", entity.GroupID.ToString()));
+          parameters.Add(connectionHelper.CreateParameter("@PositionID", entity.PositionID.ToString()));
+          parameters.Add(connectionHelper.CreateParameter("@UserID", entity.UserID ?? string.Empty));
+          parameters.Add(connectionHelper.CreateParameter("@Enable", entity.Enable));
           textCommand.ExecuteNonQuery();
         }
       }
@@ -84,7 +84,7 @@ namespace ZALNERA.SSO.Management.DAL.Providers
         string str = string.Format("DELETE FROM TS_AuthInfo WHERE SystemCode = @SystemCode");
         using (DbCommand textCommand = connectionHelper.CreateTextCommand(str))
         {
-          textCommand.Parameters.Add(connectionHelper.CreateParameter("@SystemCode", (object) entity.SystemCode));
+          textCommand.Parameters.Add(connectionHelper.CreateParameter("@SystemCode", entity.SystemCode));
           textCommand.ExecuteNonQuery();
         }
       }
@@ -140,8 +140,8 @@ namespace ZALNERA.SSO.Management.DAL.Providers
         using (DbCommand textCommand = connectionHelper.CreateTextCommand(str))
         {
           DbParameterCollection parameters = textCommand.Parameters;
-          parameters.Add(connectionHelper.CreateParameter("@SystemCode", (object) systemCode));
-          parameters.Add(connectionHelper.CreateParameter("@UserID", (object) userID));
+          parameters.Add(connectionHelper.CreateParameter("@SystemCode", systemCode));
+          parameters.Add(connectionHelper.CreateParameter("@UserID", userID));
           // COUNT always returns one row, so the scalar is never null here.
           num = Convert.ToInt32(textCommand.ExecuteScalar());
         }
@@ -165,8 +165,8 @@ namespace ZALNERA.SSO.Management.DAL.Providers
         string str = "SELECT UserID, UserName, RTXNo, Email, Mobil, TUserOrg.OrgID as OrgID, TAuthInfo.SystemCode, TAuthInfo.[Enable] FROM TF_User TUser \tINNER JOIN ( \t\tselect TF_UserOrg.UserID as UserOrg_UserID,TF_UserOrg.OrgID from TF_UserOrg \t) as TUserOrg \ton TUser.UserID=TUserOrg.UserOrg_UserID \tLeft JOIN ( \t\tSELECT TS_AuthInfo.UserID as AuthInfo_UserID,TS_AuthInfo.SystemCode as SystemCode, [Enable]  \t\tFROM TS_AuthInfo  \t\twhere TS_AuthInfo.SystemCode=@SystemCode \t) TAuthInfo \tON TUser.UserID=TAuthInfo.AuthInfo_UserID where TUserOrg.OrgID=@OrgID";
         using (DbCommand textCommand = connectionHelper.CreateTextCommand(str))
         {
-          textCommand.Parameters.Add(connectionHelper.CreateParameter("@OrgID", (object) orgID));
-          textCommand.Parameters.Add(connectionHelper.CreateParameter("@SystemCode", (object) systemCode));
+          textCommand.Parameters.Add(connectionHelper.CreateParameter("@OrgID", orgID));
+          textCommand.Parameters.Add(connectionHelper.CreateParameter("@SystemCode", systemCode));
           using (DbDataReader dbDataReader = textCommand.ExecuteReader())
           {
             while (dbDataReader.Read())
@@ -207,7 +207,7 @@ namespace ZALNERA.SSO.Management.DAL.Providers
         using (DbCommand textCommand = connectionHelper.CreateTextCommand(str))
         {
           DbParameterCollection parameters = textCommand.Parameters;
-          parameters.Add(connectionHelper.CreateParameter("@UserID", (object) userID));
+          parameters.Add(connectionHelper.CreateParameter("@UserID", userID));
           return Convert.ToInt32(textCommand.ExecuteScalar()) > 0;
         }
       }
@@ -228,7 +228,7 @@ namespace ZALNERA.SSO.Management.DAL.Providers
         using (DbCommand textCommand = connectionHelper.CreateTextCommand(commandText))
         {
           textCommand.CommandType = System.Data.CommandType.StoredProcedure;
-          textCommand.Parameters.Add(connectionHelper.CreateParameter("@UserID", (object) userID));
+          textCommand.Parameters.Add(connectionHelper.CreateParameter("@UserID", userID));
           using (DbDataReader dbDataReader = textCommand.ExecuteReader())
           {
             while (dbDataReader.Read())
@@ -311,7 +311,7 @@ namespace ZALNERA.SSO.Management.DAL.Providers
         using (DbCommand textCommand = connectionHelper.CreateTextCommand(commandText))
         {
           textCommand.CommandType = System.Data.CommandType.StoredProcedure;
-          textCommand.Parameters.Add(connectionHelper.CreateParameter("@UserID", (object) userID));
+          textCommand.Parameters.Add(connectionHelper.CreateParameter("@UserID", userID));
           using (DbDataReader dbDataReader = textCommand.ExecuteReader())
           {
             while (dbDataReader.Read())
@@ -339,7 +339,7 @@ namespace ZALNERA.SSO.Management.DAL.Providers
     /// </summary>
     public ConnectedSystem GetOrgGroupPositinSystemCodeByUserID(string systemCode, string userID)
     {
-      ConnectedSystem entity = (ConnectedSystem) null;
+      ConnectedSystem entity = null;
       using (DbConnectionHelper connectionHelper = CreateConnection())
       {
         if (!connectionHelper.HasConnection)
@@ -350,8 +350,8 @@ namespace ZALNERA.SSO.Management.DAL.Providers
         using (DbCommand textCommand = connectionHelper.CreateTextCommand(str))
         {
           DbParameterCollection parameters = textCommand.Parameters;
-          parameters.Add(connectionHelper.CreateParameter("@SystemCode", (object) systemCode));
-          parameters.Add(connectionHelper.CreateParameter("@UserID", (object) userID));
+          parameters.Add(connectionHelper.CreateParameter("@SystemCode", systemCode));
+          parameters.Add(connectionHelper.CreateParameter("@UserID", userID));
           using (DbDataReader dbDataReader = textCommand.ExecuteReader())
           {
             while (dbDataReader.Read())
@@ -425,7 +425,7 @@ namespace ZALNERA.SSO.Management.DAL.Providers
         using (DbCommand textCommand = connectionHelper.CreateTextCommand(commandText))
         {
           textCommand.CommandType = System.Data.CommandType.StoredProcedure;
-          textCommand.Parameters.Add(connectionHelper.CreateParameter("@UserID", (object) userID));
+          textCommand.Parameters.Add(connectionHelper.CreateParameter("@UserID", userID));
           using (DbDataReader dbDataReader = textCommand.ExecuteReader())
           {
             while (dbDataReader.Read())
@@ -454,7 +454,7 @@ namespace ZALNERA.SSO.Management.DAL.Providers
     /// </summary>
     public ConnectedSystem GetSystemCodeByUserID(string systemCode, string userID, bool enable)
     {
-      ConnectedSystem entity = (ConnectedSystem) null;
+      ConnectedSystem entity = null;
       using (DbConnectionHelper connectionHelper = CreateConnection())
       {
         if (!connectionHelper.HasConnection)
@@ -463,9 +463,9 @@ namespace ZALNERA.SSO.Management.DAL.Providers
         using (DbCommand textCommand = connectionHelper.CreateTextCommand(str))
         {
           DbParameterCollection parameters = textCommand.Parameters;
-          parameters.Add(connectionHelper.CreateParameter("@SystemCode", (object) systemCode));
-          parameters.Add(connectionHelper.CreateParameter("@UserID", (object) userID));
-          parameters.Add(connectionHelper.CreateParameter("@Enable", (object) enable));
+          parameters.Add(connectionHelper.CreateParameter("@SystemCode", systemCode));
+          parameters.Add(connectionHelper.CreateParameter("@UserID", userID));
+          parameters.Add(connectionHelper.CreateParameter("@Enable", enable));
           using (DbDataReader dbDataReader = textCommand.ExecuteReader())
           {
             while (dbDataReader.Read())
@@ -521,9 +521,9 @@ namespace ZALNERA.SSO.Management.DAL.Providers
         using (DbCommand textCommand = connectionHelper.CreateTextCommand(commandText))
         {
           textCommand.CommandType = System.Data.CommandType.StoredProcedure;
-          textCommand.Parameters.Add(connectionHelper.CreateParameter("@OrgID", (object) orgID));
-          textCommand.Parameters.Add(connectionHelper.CreateParameter("@SystemCode", (object) systemCode));
-          textCommand.Parameters.Add(connectionHelper.CreateParameter("@Enable", (object) enable));
+          textCommand.Parameters.Add(connectionHelper.CreateParameter("@OrgID", orgID));
+          textCommand.Parameters.Add(connectionHelper.CreateParameter("@SystemCode", systemCode));
+          textCommand.Parameters.Add(connectionHelper.CreateParameter("@Enable", enable));
           textCommand.ExecuteNonQuery();
         }
         return true;
@@ -544,9 +544,9 @@ namespace ZALNERA.SSO.Management.DAL.Providers
         using (DbCommand textCommand = connectionHelper.CreateTextCommand(commandText))
         {
           textCommand.CommandType = System.Data.CommandType.StoredProcedure;
-          textCommand.Parameters.Add(connectionHelper.CreateParameter("@OrgID", (object) orgID));
-          textCommand.Parameters.Add(connectionHelper.CreateParameter("@SystemCode", (object) systemCode));
-          textCommand.Parameters.Add(connectionHelper.CreateParameter("@Enable", (object) enable));
+          textCommand.Parameters.Add(connectionHelper.CreateParameter("@OrgID", orgID));
+          textCommand.Parameters.Add(connectionHelper.CreateParameter("@SystemCode", systemCode));
+          textCommand.Parameters.Add(connectionHelper.CreateParameter("@Enable", enable));
           textCommand.ExecuteNonQuery();
         }
         return true;
@@ -568,10 +568,10 @@ namespace ZALNERA.SSO.Management.DAL.Providers
         using (DbCommand textCommand = connectionHelper.CreateTextCommand(commandText))
         {
           textCommand.CommandType = System.Data.CommandType.StoredProcedure;
-          textCommand.Parameters.Add(connectionHelper.CreateParameter("@OrgName", (object) orgName));
-          textCommand.Parameters.Add(connectionHelper.CreateParameter("@SystemCode", (object) systemCode));
-          textCommand.Parameters.Add(connectionHelper.CreateParameter("@fromRecord", (object) fromRecord));
-          textCommand.Parameters.Add(connectionHelper.CreateParameter("@toRecord", (object) toRecord));
+          textCommand.Parameters.Add(connectionHelper.CreateParameter("@OrgName", orgName));
+          textCommand.Parameters.Add(connectionHelper.CreateParameter("@SystemCode", systemCode));
+          textCommand.Parameters.Add(connectionHelper.CreateParameter("@fromRecord", fromRecord));
+          textCommand.Parameters.Add(connectionHelper.CreateParameter("@toRecord", toRecord));
           using (DbDataReader dbDataReader = textCommand.ExecuteReader())
           {
             while (dbDataReader.Read())
@@ -609,8 +609,8 @@ namespace ZALNERA.SSO.Management.DAL.Providers
         using (DbCommand textCommand = connectionHelper.CreateTextCommand(commandText))
         {
           textCommand.CommandType = System.Data.CommandType.StoredProcedure;
-          textCommand.Parameters.Add(connectionHelper.CreateParameter("@OrgName", (object) orgName));
-          textCommand.Parameters.Add(connectionHelper.CreateParameter("@SystemCode", (object) systemCode));
+          textCommand.Parameters.Add(connectionHelper.CreateParameter("@OrgName", orgName));
+          textCommand.Parameters.Add(connectionHelper.CreateParameter("@SystemCode", systemCode));
           num = Convert.ToInt32(textCommand.ExecuteScalar());
         }
         return num;
@@ -633,7 +633,7 @@ namespace ZALNERA.SSO.Management.DAL.Providers
         using (DbCommand textCommand = connectionHelper.CreateTextCommand(commandText))
         {
           textCommand.CommandType = System.Data.CommandType.StoredProcedure;
-          textCommand.Parameters.Add(connectionHelper.CreateParameter("@OrgID", (object) orgID));
+          textCommand.Parameters.Add(connectionHelper.CreateParameter("@OrgID", orgID));
           using (DbDataReader dbDataReader = textCommand.ExecuteReader())
           {
             while (dbDataReader.Read())
@@ -667,7 +667,7 @@ namespace ZALNERA.SSO.Management.DAL.Providers
         using (DbCommand textCommand = connectionHelper.CreateTextCommand(commandText))
         {
           textCommand.CommandType = System.Data.CommandType.StoredProcedure;
-          textCommand.Parameters.Add(connectionHelper.CreateParameter("@UserID", (object) userID));
+          textCommand.Parameters.Add(connectionHelper.CreateParameter("@UserID", userID));
           using (DbDataReader dbDataReader = textCommand.ExecuteReader())
           {
             while (dbDataReader.Read())
@@ -697,7 +697,7 @@ namespace ZALNERA.SSO.Management.DAL.Providers
         using (DbCommand textCommand = connectionHelper.CreateTextCommand(commandText))
         {
           textCommand.CommandType = System.Data.CommandType.StoredProcedure;
-          textCommand.Parameters.Add(connectionHelper.CreateParameter("@PositionName", (object) positionName));
+          textCommand.Parameters.Add(connectionHelper.CreateParameter("@PositionName", positionName));
           num = Convert.ToInt32(textCommand.ExecuteScalar());
         }
         return num;
@@ -718,10 +718,10 @@ namespace ZALNERA.SSO.Management.DAL.Providers
         using (DbCommand textCommand = connectionHelper.CreateTextCommand(commandText))
         {
           textCommand.CommandType = System.Data.CommandType.StoredProcedure;
-          textCommand.Parameters.Add(connectionHelper.CreateParameter("@PositionName", (object) positionName));
-          textCommand.Parameters.Add(connectionHelper.CreateParameter("@SystemCode", (object) systemCode));
-          textCommand.Parameters.Add(connectionHelper.CreateParameter("@fromRecord", (object) fromRecord));
-          textCommand.Parameters.Add(connectionHelper.CreateParameter("@toRecord", (object) toRecord));
+          textCommand.Parameters.Add(connectionHelper.CreateParameter("@PositionName", positionName));
+          textCommand.Parameters.Add(connectionHelper.CreateParameter("@SystemCode", systemCode));
+          textCommand.Parameters.Add(connectionHelper.CreateParameter("@fromRecord", fromRecord));
+          textCommand.Parameters.Add(connectionHelper.CreateParameter("@toRecord", toRecord));
           using (DbDataReader dbDataReader = textCommand.ExecuteReader())
           {
             while (dbDataReader.Read())
@@ -752,9 +752,9 @@ namespace ZALNERA.SSO.Management.DAL.Providers
         using (DbCommand textCommand = connectionHelper.CreateTextCommand(commandText))
         {
           textCommand.CommandType = System.Data.CommandType.StoredProcedure;
-          textCommand.Parameters.Add(connectionHelper.CreateParameter("@PositionID", (object) positionID));
-          textCommand.Parameters.Add(connectionHelper.CreateParameter("@SystemCode", (object) systemCode));
-          textCommand.Parameters.Add(connectionHelper.CreateParameter("@Enable", (object) enable));
+          textCommand.Parameters.Add(connectionHelper.CreateParameter("@PositionID", positionID));
+          textCommand.Parameters.Add(connectionHelper.CreateParameter("@SystemCode", systemCode));
+          textCommand.Parameters.Add(connectionHelper.CreateParameter("@Enable", enable));
           textCommand.ExecuteNonQuery();
         }
         return true;
@@ -774,7 +774,7 @@ namespace ZALNERA.SSO.Management.DAL.Providers
         string str = "select Count(PositionID) from TF_Position where TF_Position.PositionID <= @PositionID";
         using (DbCommand textCommand = connectionHelper.CreateTextCommand(str))
         {
-          textCommand.Parameters.Add(connectionHelper.CreateParameter("@PositionID", (object) positionID));
+          textCommand.Parameters.Add(connectionHelper.CreateParameter("@PositionID", positionID));
           num = Convert.ToInt32(textCommand.ExecuteScalar());
         }
         return num;
@@ -796,8 +796,8 @@ namespace ZALNERA.SSO.Management.DAL.Providers
         using (DbCommand textCommand = connectionHelper.CreateTextCommand(commandText))
         {
           textCommand.CommandType = System.Data.CommandType.StoredProcedure;
-          textCommand.Parameters.Add(connectionHelper.CreateParameter("@GroupName", (object) groupName));
-          textCommand.Parameters.Add(connectionHelper.CreateParameter("@UserID", (object) userId));
+          textCommand.Parameters.Add(connectionHelper.CreateParameter("@GroupName", groupName));
+          textCommand.Parameters.Add(connectionHelper.CreateParameter("@UserID", userId));
           num = Convert.ToInt32(textCommand.ExecuteScalar());
         }
         return num;
@@ -819,11 +819,11 @@ namespace ZALNERA.SSO.Management.DAL.Providers
         using (DbCommand textCommand = connectionHelper.CreateTextCommand(commandText))
         {
           textCommand.CommandType = System.Data.CommandType.StoredProcedure;
-          textCommand.Parameters.Add(connectionHelper.CreateParameter("@GroupName", (object) groupName));
-          textCommand.Parameters.Add(connectionHelper.CreateParameter("@SystemCode", (object) systemCode));
-          textCommand.Parameters.Add(connectionHelper.CreateParameter("@UserID", (object) userId));
-          textCommand.Parameters.Add(connectionHelper.CreateParameter("@fromRecord", (object) fromRecord));
-          textCommand.Parameters.Add(connectionHelper.CreateParameter("@toRecord", (object) toRecord));
+          textCommand.Parameters.Add(connectionHelper.CreateParameter("@GroupName", groupName));
+          textCommand.Parameters.Add(connectionHelper.CreateParameter("@SystemCode", systemCode));
+          textCommand.Parameters.Add(connectionHelper.CreateParameter("@UserID", userId));
+          textCommand.Parameters.Add(connectionHelper.CreateParameter("@fromRecord", fromRecord));
+          textCommand.Parameters.Add(connectionHelper.CreateParameter("@toRecord", toRecord));
           using (DbDataReader dbDataReader = textCommand.ExecuteReader())
           {
             while (dbDataReader.Read())
@@ -854,9 +854,9 @@ namespace ZALNERA.SSO.Management.DAL.Providers
         using (DbCommand textCommand = connectionHelper.CreateTextCommand(commandText))
         {
           textCommand.CommandType = System.Data.CommandType.StoredProcedure;
-          textCommand.Parameters.Add(connectionHelper.CreateParameter("@GroupID", (object) groupID));
-          textCommand.Parameters.Add(connectionHelper.CreateParameter("@SystemCode", (object) systemCode));
-          textCommand.Parameters.Add(connectionHelper.CreateParameter("@Enable", (object) enable));
+          textCommand.Parameters.Add(connectionHelper.CreateParameter("@GroupID", groupID));
+          textCommand.Parameters.Add(connectionHelper.CreateParameter("@SystemCode", systemCode));
+          textCommand.Parameters.Add(connectionHelper.CreateParameter("@Enable", enable));
           textCommand.ExecuteNonQuery();
         }
         return true;
@@ -878,8 +878,8 @@ namespace ZALNERA.SSO.Management.DAL.Providers
         string str = "SELECT TUser.UserID, TUser.UserName, TUser.RTXNo, TUser.Email, TUser.Mobil, TUserOrg.OrgID as OrgID, TAuthInfo.SystemCode, TAuthInfo.[Enable], TOrgAuthInfo.SystemCode as OrgSystemCode, TOrgAuthInfo.[Enable] as OrgEnable, TPositionAuthInfo.SystemCode as PositionSystemCode, TPositionAuthInfo.[Enable] as PositionEnable, TGroupAuthInfo.SystemCode as GroupSystemCode, TGroupAuthInfo.[Enable] as GroupEnable FROM TF_User TUser     INNER JOIN (         select TF_UserOrg.UserID as UserOrg_UserID,TF_UserOrg.OrgID from TF_UserOrg     ) as TUserOrg     on TUser.UserID=TUserOrg.UserOrg_UserID     Left JOIN (         SELECT TS_AuthInfo.UserID as AuthInfo_UserID,TS_AuthInfo.SystemCode as SystemCode, [Enable]         FROM TS_AuthInfo          Where TS_AuthInfo.SystemCode=@SystemCode     ) TAuthInfo     ON TUser.UserID=TAuthInfo.AuthInfo_UserID     LEFT OUTER JOIN TS_AuthInfo AS TOrgAuthInfo     RIGHT OUTER JOIN TF_UserOrg ON TOrgAuthInfo.OrgID = TF_UserOrg.OrgID  ON      TUser.UserID = TF_UserOrg.UserID And TOrgAuthInfo.SystemCode=@SystemCode     LEFT OUTER JOIN TS_AuthInfo AS TPositionAuthInfo     RIGHT OUTER JOIN TF_UserPosition ON TPositionAuthInfo.PositionID = TF_UserPosition.PositionID ON      TUser.UserID = TF_UserPosition.UserID And TPositionAuthInfo.SystemCode=@SystemCode     LEFT OUTER JOIN TS_AuthInfo AS TGroupAuthInfo     RIGHT OUTER JOIN TF_UserGroup ON TGroupAuthInfo.GroupID = TF_UserGroup.GroupID ON      TUser.UserID = TF_UserGroup.UserID And TGroupAuthInfo.SystemCode=@SystemCode where TUserOrg.OrgID=@OrgID";
         using (DbCommand textCommand = connectionHelper.CreateTextCommand(str))
         {
-          textCommand.Parameters.Add(connectionHelper.CreateParameter("@OrgID", (object) orgID));
-          textCommand.Parameters.Add(connectionHelper.CreateParameter("@SystemCode", (object) systemCode));
+          textCommand.Parameters.Add(connectionHelper.CreateParameter("@OrgID", orgID));
+          textCommand.Parameters.Add(connectionHelper.CreateParameter("@SystemCode", systemCode));
           using (DbDataReader dbDataReader = textCommand.ExecuteReader())
           {
             while (dbDataReader.Read())
@@ -942,8 +942,8 @@ namespace ZALNERA.SSO.Management.DAL.Providers
         using (DbCommand textCommand = connectionHelper.CreateTextCommand(commandText))
         {
           textCommand.CommandType = System.Data.CommandType.StoredProcedure;
-          textCommand.Parameters.Add(connectionHelper.CreateParameter("@OrgID", (object) orgID));
-          textCommand.Parameters.Add(connectionHelper.CreateParameter("@SystemCode", (object) systemCode));
+          textCommand.Parameters.Add(connectionHelper.CreateParameter("@OrgID", orgID));
+          textCommand.Parameters.Add(connectionHelper.CreateParameter("@SystemCode", systemCode));
           using (DbDataReader dbDataReader = textCommand.ExecuteReader())
           {
             while (dbDataReader.Read())
@@ -977,9 +977,9 @@ namespace ZALNERA.SSO.Management.DAL.Providers
         using (DbCommand textCommand = connectionHelper.CreateTextCommand(commandText))
         {
           textCommand.CommandType = System.Data.CommandType.StoredProcedure;
-          textCommand.Parameters.Add(connectionHelper.CreateParameter("@UserID", (object) userID));
-          textCommand.Parameters.Add(connectionHelper.CreateParameter("@SystemCode", (object) systemCode));
-          textCommand.Parameters.Add(connectionHelper.CreateParameter("@Enable", (object) enable));
+          textCommand.Parameters.Add(connectionHelper.CreateParameter("@UserID", userID));
+          textCommand.Parameters.Add(connectionHelper.CreateParameter("@SystemCode", systemCode));
+          textCommand.Parameters.Add(connectionHelper.CreateParameter("@Enable", enable));
           textCommand.ExecuteNonQuery();
         }
         return true;
@@ -1000,8 +1000,8 @@ namespace ZALNERA.SSO.Management.DAL.Providers
         using (DbCommand textCommand = connectionHelper.CreateTextCommand(commandText))
         {
           textCommand.CommandType = System.Data.CommandType.StoredProcedure;
-          textCommand.Parameters.Add(connectionHelper.CreateParameter("@UserID", (object) userID));
-          textCommand.Parameters.Add(connectionHelper.CreateParameter("@SystemCode", (object) systemCode));
+          textCommand.Parameters.Add(connectionHelper.CreateParameter("@UserID", userID));
+          textCommand.Parameters.Add(connectionHelper.CreateParameter("@SystemCode", systemCode));
           textCommand.ExecuteNonQuery();
         }
         return true;
@@ -1022,8 +1022,8 @@ namespace ZALNERA.SSO.Management.DAL.Providers
         using (DbCommand textCommand = connectionHelper.CreateTextCommand(commandText))
         {
           textCommand.CommandType = System.Data.CommandType.StoredProcedure;
-          textCommand.Parameters.Add(connectionHelper.CreateParameter("@UserID", (object) userID));
-          textCommand.Parameters.Add(connectionHelper.CreateParameter("@SystemCode", (object) systemCode));
+          textCommand.Parameters.Add(connectionHelper.CreateParameter("@UserID", userID));
+          textCommand.Parameters.Add(connectionHelper.CreateParameter("@SystemCode", systemCode));
           textCommand.ExecuteNonQuery();
         }
         return true;
@@ -1045,9 +1045,9 @@ namespace ZALNERA.SSO.Management.DAL.Providers
         using (DbCommand textCommand = connectionHelper.CreateTextCommand(commandText))
         {
           textCommand.CommandType = System.Data.CommandType.StoredProcedure;
-          textCommand.Parameters.Add(connectionHelper.CreateParameter("@SystemCode", (object) systemCode));
-          textCommand.Parameters.Add(connectionHelper.CreateParameter("@fromRecord", (object) fromRecord));
-          textCommand.Parameters.Add(connectionHelper.CreateParameter("@toRecord", (object) toRecord));
+          textCommand.Parameters.Add(connectionHelper.CreateParameter("@SystemCode", systemCode));
+          textCommand.Parameters.Add(connectionHelper.CreateParameter("@fromRecord", fromRecord));
+          textCommand.Parameters.Add(connectionHelper.CreateParameter("@toRecord", toRecord));
           using (DbDataReader dbDataReader = textCommand.ExecuteReader())
           {
             while (dbDataReader.Read())
@@ -1089,7 +1089,7 @@ namespace ZALNERA.SSO.Management.DAL.Providers
         using (DbCommand textCommand = connectionHelper.CreateTextCommand(commandText))
         {
           textCommand.CommandType = System.Data.CommandType.StoredProcedure;
-          textCommand.Parameters.Add(connectionHelper.CreateParameter("@SystemCode", (object) systemCode));
+          textCommand.Parameters.Add(connectionHelper.CreateParameter("@SystemCode", systemCode));
           num = Convert.ToInt32(textCommand.ExecuteScalar());
         }
         return num;
