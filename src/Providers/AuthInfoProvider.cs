@@ -111,13 +111,12 @@ namespace ZALNERA.SSO.Management.DAL.Providers
               // Column order follows the SELECT above: 0 SystemCode, 1 OrgID, 2 GroupID, 3
               // PositionID, 4 UserID, 5 Enable.
               authInfo.SystemCode = dbDataReader.GetString(0);
-              authInfo.OrgID = new Int64?(dbDataReader.GetInt64(1));
-              authInfo.GroupID = new int?(dbDataReader.GetInt32(2));
-              authInfo.PositionID = new int?(dbDataReader.GetInt32(3));
+              authInfo.OrgID = dbDataReader.GetInt64(1);
+              authInfo.GroupID = dbDataReader.GetInt32(2);
+              authInfo.PositionID = dbDataReader.GetInt32(3);
               authInfo.UserID = dbDataReader.GetString(4);
               authInfo.Enable = dbDataReader.GetBoolean(5);
-              AuthInfo entity = authInfo;
-              list.Add(entity);
+              list.Add(authInfo);
             }
           }
         }
@@ -183,9 +182,8 @@ namespace ZALNERA.SSO.Management.DAL.Providers
               // the user counts as enabled only if a grant row for this system matched at all,
               // which is when SystemCode in column 6 is non-null. A user with no grant row gets
               // false.
-              userConnectedSystem.Enable = dbDataReader.IsDBNull(7) ? !dbDataReader.IsDBNull(6) && true : dbDataReader.GetBoolean(7);
-              UserConnectedSystem entity = userConnectedSystem;
-              list.Add(entity);
+              userConnectedSystem.Enable = dbDataReader.IsDBNull(7) ? !dbDataReader.IsDBNull(6) : dbDataReader.GetBoolean(7);
+              list.Add(userConnectedSystem);
             }
           }
         }
@@ -242,8 +240,7 @@ namespace ZALNERA.SSO.Management.DAL.Providers
               // A NULL Display counts as hidden, and a NULL OrderIndex becomes 0.
               connectedSystem.Display = !dbDataReader.IsDBNull(5) && dbDataReader.GetBoolean(5);
               connectedSystem.OrderIndex = dbDataReader.IsDBNull(6) ? 0 : dbDataReader.GetInt32(6);
-              ConnectedSystem entity = connectedSystem;
-              list.Add(entity);
+              list.Add(connectedSystem);
             }
           }
         }
@@ -324,8 +321,7 @@ namespace ZALNERA.SSO.Management.DAL.Providers
               connectedSystem.SystemURL = dbDataReader.IsDBNull(4) ? string.Empty : dbDataReader.GetString(4);
               connectedSystem.Display = !dbDataReader.IsDBNull(5) && dbDataReader.GetBoolean(5);
               connectedSystem.OrderIndex = dbDataReader.IsDBNull(6) ? 0 : dbDataReader.GetInt32(6);
-              ConnectedSystem entity = connectedSystem;
-              list.Add(entity);
+              list.Add(connectedSystem);
             }
           }
         }
@@ -439,8 +435,7 @@ namespace ZALNERA.SSO.Management.DAL.Providers
               connectedSystemEnable.Display = !dbDataReader.IsDBNull(5) && dbDataReader.GetBoolean(5);
               connectedSystemEnable.OrderIndex = dbDataReader.IsDBNull(6) ? 0 : dbDataReader.GetInt32(6);
               connectedSystemEnable.Enable = !dbDataReader.IsDBNull(7) && dbDataReader.GetBoolean(7);
-              ConnectedSystemEnable entity = connectedSystemEnable;
-              list.Add(entity);
+              list.Add(connectedSystemEnable);
             }
           }
         }
@@ -585,8 +580,7 @@ namespace ZALNERA.SSO.Management.DAL.Providers
               // from each. For example, "Head-Sales--" and "1-7-" give "Head-Sales&1-7". A NULL
               // column contributes an empty side, so "&1-7" is possible.
               organization.FullPath = (dbDataReader.IsDBNull(3) ? string.Empty : dbDataReader.GetString(3).TrimEnd('-')) + "&" + (dbDataReader.IsDBNull(4) ? string.Empty : dbDataReader.GetString(4).TrimEnd('-'));
-              Organization entity = organization;
-              list.Add(entity);
+              list.Add(organization);
             }
           }
         }
@@ -644,8 +638,7 @@ namespace ZALNERA.SSO.Management.DAL.Providers
               organization.ParentOrgID = dbDataReader.GetInt64(2);
               // FullPath is taken as stored, with no trailing '-' trimming.
               organization.FullPath = dbDataReader.IsDBNull(3) ? string.Empty : dbDataReader.GetString(3);
-              Organization entity = organization;
-              list.Add(entity);
+              list.Add(organization);
             }
           }
         }
@@ -677,8 +670,7 @@ namespace ZALNERA.SSO.Management.DAL.Providers
               organization.OrgName = dbDataReader.IsDBNull(1) ? string.Empty : dbDataReader.GetString(1);
               organization.ParentOrgID = dbDataReader.GetInt64(2);
               organization.FullPath = dbDataReader.IsDBNull(3) ? string.Empty : dbDataReader.GetString(3);
-              Organization entity = organization;
-              list.Add(entity);
+              list.Add(organization);
             }
           }
         }
@@ -732,9 +724,8 @@ namespace ZALNERA.SSO.Management.DAL.Providers
               positionConnectedSystem.SystemCode = dbDataReader.IsDBNull(2) ? string.Empty : dbDataReader.GetString(2);
               // Enable is true exactly when column 2, the SystemCode, is non-null, meaning a grant
               // row for this system was joined. The procedure's enable flag is not read.
-              positionConnectedSystem.Enable = (dbDataReader.IsDBNull(2) ? 0 : 1) != 0;
-              PositionConnectedSystem entity = positionConnectedSystem;
-              list.Add(entity);
+              positionConnectedSystem.Enable = !dbDataReader.IsDBNull(2);
+              list.Add(positionConnectedSystem);
             }
           }
         }
@@ -834,9 +825,8 @@ namespace ZALNERA.SSO.Management.DAL.Providers
               groupConnectedSystem.SystemCode = dbDataReader.IsDBNull(2) ? string.Empty : dbDataReader.GetString(2);
               // Same rule as for positions: the group counts as enabled when a SystemCode came
               // back in column 2.
-              groupConnectedSystem.Enable = (dbDataReader.IsDBNull(2) ? 0 : 1) != 0;
-              GroupConnectedSystem entity = groupConnectedSystem;
-              list.Add(entity);
+              groupConnectedSystem.Enable = !dbDataReader.IsDBNull(2);
+              list.Add(groupConnectedSystem);
             }
           }
         }
@@ -884,43 +874,37 @@ namespace ZALNERA.SSO.Management.DAL.Providers
           {
             while (dbDataReader.Read())
             {
-              UserConnectedSystem userConnectedSystem1 = new UserConnectedSystem();
-              userConnectedSystem1.UserID = dbDataReader.IsDBNull(0) ? string.Empty : dbDataReader.GetString(0);
-              userConnectedSystem1.UserName = dbDataReader.IsDBNull(1) ? string.Empty : dbDataReader.GetString(1);
-              userConnectedSystem1.RTXNo = dbDataReader.IsDBNull(2) ? string.Empty : dbDataReader.GetString(2);
-              userConnectedSystem1.Email = dbDataReader.IsDBNull(3) ? string.Empty : dbDataReader.GetString(3);
-              userConnectedSystem1.Mobil = dbDataReader.IsDBNull(4) ? string.Empty : dbDataReader.GetString(4);
+              UserConnectedSystem userConnectedSystem = new UserConnectedSystem();
+              userConnectedSystem.UserID = dbDataReader.IsDBNull(0) ? string.Empty : dbDataReader.GetString(0);
+              userConnectedSystem.UserName = dbDataReader.IsDBNull(1) ? string.Empty : dbDataReader.GetString(1);
+              userConnectedSystem.RTXNo = dbDataReader.IsDBNull(2) ? string.Empty : dbDataReader.GetString(2);
+              userConnectedSystem.Email = dbDataReader.IsDBNull(3) ? string.Empty : dbDataReader.GetString(3);
+              userConnectedSystem.Mobil = dbDataReader.IsDBNull(4) ? string.Empty : dbDataReader.GetString(4);
               // OrgID is read without a NULL check. The inner join on TF_UserOrg and the OrgID
               // filter supply it on every row.
-              userConnectedSystem1.OrgID = dbDataReader.GetInt64(5);
-              userConnectedSystem1.SystemCode = dbDataReader.IsDBNull(6) ? string.Empty : dbDataReader.GetString(6);
-              UserConnectedSystem userConnectedSystem2 = userConnectedSystem1;
-              // flag always starts false, so the outer check always runs. The explicit user Enable
-              // in column 7 decides on its own when it is present.
-              bool flag = false;
-              if (!flag)
+              userConnectedSystem.OrgID = dbDataReader.GetInt64(5);
+              userConnectedSystem.SystemCode = dbDataReader.IsDBNull(6) ? string.Empty : dbDataReader.GetString(6);
+              // The explicit user Enable in column 7 decides on its own when it is present.
+              bool flag;
+              if (dbDataReader.IsDBNull(7))
               {
-                if (dbDataReader.IsDBNull(7))
-                {
-                  // With no explicit user Enable, the user is enabled if any of these holds: a
-                  // user grant row exists, or an organisation, position or group grant for this
-                  // system is enabled. Each of those grant sources follows the same rule as the
-                  // user grant: a NULL Enable still counts as true when that source's SystemCode
-                  // column is non-null.
-                  flag = (dbDataReader.IsDBNull(6) ? 0 : 1) != 0;
-                  // Columns 8/9 hold the organisation grant, 10/11 the position grant and 12/13
-                  // the group grant. They are read by ordinal, so the SELECT order must stay as
-                  // written.
-                  flag = flag || (dbDataReader.IsDBNull(9) ? !dbDataReader.IsDBNull(8) && true : dbDataReader.GetBoolean(9));
-                  flag = flag || (dbDataReader.IsDBNull(11) ? !dbDataReader.IsDBNull(10) && true : dbDataReader.GetBoolean(11));
-                  flag = flag || (dbDataReader.IsDBNull(13) ? !dbDataReader.IsDBNull(12) && true : dbDataReader.GetBoolean(13));
-                }
-                else
-                  flag = dbDataReader.GetBoolean(7);
+                // With no explicit user Enable, the user is enabled if any of these holds: a
+                // user grant row exists, or an organisation, position or group grant for this
+                // system is enabled. Each of those grant sources follows the same rule as the
+                // user grant: a NULL Enable still counts as true when that source's SystemCode
+                // column is non-null.
+                flag = !dbDataReader.IsDBNull(6);
+                // Columns 8/9 hold the organisation grant, 10/11 the position grant and 12/13
+                // the group grant. They are read by ordinal, so the SELECT order must stay as
+                // written.
+                flag = flag || (dbDataReader.IsDBNull(9) ? !dbDataReader.IsDBNull(8) : dbDataReader.GetBoolean(9));
+                flag = flag || (dbDataReader.IsDBNull(11) ? !dbDataReader.IsDBNull(10) : dbDataReader.GetBoolean(11));
+                flag = flag || (dbDataReader.IsDBNull(13) ? !dbDataReader.IsDBNull(12) : dbDataReader.GetBoolean(13));
               }
-              userConnectedSystem2.Enable = flag;
-              UserConnectedSystem entity = userConnectedSystem2;
-              list.Add(entity);
+              else
+                flag = dbDataReader.GetBoolean(7);
+              userConnectedSystem.Enable = flag;
+              list.Add(userConnectedSystem);
             }
           }
         }
@@ -954,8 +938,7 @@ namespace ZALNERA.SSO.Management.DAL.Providers
               userConnectedSystem.OrgID = dbDataReader.IsDBNull(2) ? 0L : dbDataReader.GetInt64(2);
               userConnectedSystem.SystemCode = dbDataReader.IsDBNull(3) ? string.Empty : dbDataReader.GetString(3);
               userConnectedSystem.Enable = !dbDataReader.IsDBNull(4) && dbDataReader.GetBoolean(4);
-              UserConnectedSystem entity = userConnectedSystem;
-              list.Add(entity);
+              list.Add(userConnectedSystem);
             }
           }
         }
@@ -1059,14 +1042,13 @@ namespace ZALNERA.SSO.Management.DAL.Providers
               authorizationObject.ObjectType = dbDataReader.IsDBNull(3) ? string.Empty : dbDataReader.GetString(3);
               authorizationObject.FullPath = dbDataReader.IsDBNull(4) ? string.Empty : dbDataReader.GetString(4);
               authorizationObject.FullID = dbDataReader.IsDBNull(5) ? string.Empty : dbDataReader.GetString(5);
-              AuthorizationObject entity = authorizationObject;
               // Only a single trailing '-' is removed here, unlike the TrimEnd used for
               // organisations. For example, "a-b--" becomes "a-b-".
-              if (entity.FullPath.EndsWith("-"))
-                entity.FullPath = entity.FullPath.Remove(entity.FullPath.Length - 1);
-              if (entity.FullID.EndsWith("-"))
-                entity.FullID = entity.FullID.Remove(entity.FullID.Length - 1);
-              list.Add(entity);
+              if (authorizationObject.FullPath.EndsWith("-"))
+                authorizationObject.FullPath = authorizationObject.FullPath.Remove(authorizationObject.FullPath.Length - 1);
+              if (authorizationObject.FullID.EndsWith("-"))
+                authorizationObject.FullID = authorizationObject.FullID.Remove(authorizationObject.FullID.Length - 1);
+              list.Add(authorizationObject);
             }
           }
         }

@@ -172,7 +172,7 @@ namespace ZALNERA.SSO.Management.DAL.Providers
                                     GroupID = reader.GetInt32(0),
                                     GroupName = reader.IsDBNull(1) ? string.Empty : reader.GetString(1),
                                     SystemCode = reader.IsDBNull(2) ? string.Empty : reader.GetString(2),
-                                    Enable = (reader.IsDBNull(2) ? 0 : 1) == 1,
+                                    Enable = !reader.IsDBNull(2),
                                 };
                                 result.Add(musr);
                             }
