@@ -31,8 +31,8 @@ namespace ZALNERA.SSO.Management.DAL.Providers
       {
         if (!connectionHelper.HasConnection)
           return;
-        string str = string.Format("INSERT INTO TS_AuthInfo (SystemCode, OrgID, GroupID, PositionID, UserID,Enable) \r\n                    VALUES (@SystemCode, @OrgID, @GroupID, @PositionID, @UserID,@Enable)");
-        using (DbCommand textCommand = connectionHelper.CreateTextCommand(str))
+        string sql = string.Format("INSERT INTO TS_AuthInfo (SystemCode, OrgID, GroupID, PositionID, UserID,Enable) \r\n                    VALUES (@SystemCode, @OrgID, @GroupID, @PositionID, @UserID,@Enable)");
+        using (DbCommand textCommand = connectionHelper.CreateTextCommand(sql))
         {
           DbParameterCollection parameters = textCommand.Parameters;
           parameters.Add(connectionHelper.CreateParameter("@SystemCode", entity.SystemCode ?? string.Empty));
@@ -56,8 +56,8 @@ namespace ZALNERA.SSO.Management.DAL.Providers
       {
         if (!connectionHelper.HasConnection)
           return;
-        string str = string.Format("UPDATE TS_AuthInfo SET SystemCode = @SystemCode, OrgID= @OrgID , GroupID= @GroupID , PositionID= @PositionID , UserID= @UserID ,Enable=@Enable\r\n                    WHERE SystemCode = @SystemCode AND OrgID = @OrgID AND GroupID = @GroupID AND PositionID = @PositionID AND UserID = @UserID");
-        using (DbCommand textCommand = connectionHelper.CreateTextCommand(str))
+        string sql = string.Format("UPDATE TS_AuthInfo SET SystemCode = @SystemCode, OrgID= @OrgID , GroupID= @GroupID , PositionID= @PositionID , UserID= @UserID ,Enable=@Enable\r\n                    WHERE SystemCode = @SystemCode AND OrgID = @OrgID AND GroupID = @GroupID AND PositionID = @PositionID AND UserID = @UserID");
+        using (DbCommand textCommand = connectionHelper.CreateTextCommand(sql))
         {
           DbParameterCollection parameters = textCommand.Parameters;
           parameters.Add(connectionHelper.CreateParameter("@SystemCode", entity.SystemCode ?? string.Empty));
@@ -81,8 +81,8 @@ namespace ZALNERA.SSO.Management.DAL.Providers
       {
         if (!connectionHelper.HasConnection)
           return;
-        string str = string.Format("DELETE FROM TS_AuthInfo WHERE SystemCode = @SystemCode");
-        using (DbCommand textCommand = connectionHelper.CreateTextCommand(str))
+        string sql = string.Format("DELETE FROM TS_AuthInfo WHERE SystemCode = @SystemCode");
+        using (DbCommand textCommand = connectionHelper.CreateTextCommand(sql))
         {
           textCommand.Parameters.Add(connectionHelper.CreateParameter("@SystemCode", entity.SystemCode));
           textCommand.ExecuteNonQuery();
@@ -130,21 +130,21 @@ namespace ZALNERA.SSO.Management.DAL.Providers
     /// </summary>
     public int GetCountBySystemAndID(string userID, string systemCode)
     {
-      int num = 0;
+      int count = 0;
       using (DbConnectionHelper connectionHelper = CreateConnection())
       {
         if (!connectionHelper.HasConnection)
-          return num;
-        string str = string.Format("SELECT COUNT(SystemCode) FROM TS_AuthInfo WHERE SystemCode=@SystemCode AND UserID=@UserID");
-        using (DbCommand textCommand = connectionHelper.CreateTextCommand(str))
+          return count;
+        string sql = string.Format("SELECT COUNT(SystemCode) FROM TS_AuthInfo WHERE SystemCode=@SystemCode AND UserID=@UserID");
+        using (DbCommand textCommand = connectionHelper.CreateTextCommand(sql))
         {
           DbParameterCollection parameters = textCommand.Parameters;
           parameters.Add(connectionHelper.CreateParameter("@SystemCode", systemCode));
           parameters.Add(connectionHelper.CreateParameter("@UserID", userID));
           // COUNT always returns one row, so the scalar is never null here.
-          num = Convert.ToInt32(textCommand.ExecuteScalar());
+          count = Convert.ToInt32(textCommand.ExecuteScalar());
         }
-        return num;
+        return count;
       }
     }
 
@@ -161,8 +161,8 @@ namespace ZALNERA.SSO.Management.DAL.Providers
           return list;
         // The grant subquery is filtered by system before the left join, so users without a grant
         // for this system still appear, with NULL grant columns.
-        string str = "SELECT UserID, UserName, RTXNo, Email, Mobil, TUserOrg.OrgID as OrgID, TAuthInfo.SystemCode, TAuthInfo.[Enable] FROM TF_User TUser \tINNER JOIN ( \t\tselect TF_UserOrg.UserID as UserOrg_UserID,TF_UserOrg.OrgID from TF_UserOrg \t) as TUserOrg \ton TUser.UserID=TUserOrg.UserOrg_UserID \tLeft JOIN ( \t\tSELECT TS_AuthInfo.UserID as AuthInfo_UserID,TS_AuthInfo.SystemCode as SystemCode, [Enable]  \t\tFROM TS_AuthInfo  \t\twhere TS_AuthInfo.SystemCode=@SystemCode \t) TAuthInfo \tON TUser.UserID=TAuthInfo.AuthInfo_UserID where TUserOrg.OrgID=@OrgID";
-        using (DbCommand textCommand = connectionHelper.CreateTextCommand(str))
+        string sql = "SELECT UserID, UserName, RTXNo, Email, Mobil, TUserOrg.OrgID as OrgID, TAuthInfo.SystemCode, TAuthInfo.[Enable] FROM TF_User TUser \tINNER JOIN ( \t\tselect TF_UserOrg.UserID as UserOrg_UserID,TF_UserOrg.OrgID from TF_UserOrg \t) as TUserOrg \ton TUser.UserID=TUserOrg.UserOrg_UserID \tLeft JOIN ( \t\tSELECT TS_AuthInfo.UserID as AuthInfo_UserID,TS_AuthInfo.SystemCode as SystemCode, [Enable]  \t\tFROM TS_AuthInfo  \t\twhere TS_AuthInfo.SystemCode=@SystemCode \t) TAuthInfo \tON TUser.UserID=TAuthInfo.AuthInfo_UserID where TUserOrg.OrgID=@OrgID";
+        using (DbCommand textCommand = connectionHelper.CreateTextCommand(sql))
         {
           textCommand.Parameters.Add(connectionHelper.CreateParameter("@OrgID", orgID));
           textCommand.Parameters.Add(connectionHelper.CreateParameter("@SystemCode", systemCode));
@@ -201,8 +201,8 @@ namespace ZALNERA.SSO.Management.DAL.Providers
       {
         if (!connectionHelper.HasConnection)
           return false;
-        string str = "Select Count(UserID) From TF_User Where UserID=@UserID";
-        using (DbCommand textCommand = connectionHelper.CreateTextCommand(str))
+        string sql = "Select Count(UserID) From TF_User Where UserID=@UserID";
+        using (DbCommand textCommand = connectionHelper.CreateTextCommand(sql))
         {
           DbParameterCollection parameters = textCommand.Parameters;
           parameters.Add(connectionHelper.CreateParameter("@UserID", userID));
@@ -257,11 +257,11 @@ namespace ZALNERA.SSO.Management.DAL.Providers
       Dictionary<string, ConnectedSystem> dictionary = new Dictionary<string, ConnectedSystem>();
       // Grants that come through organisation, group and position are loaded first, and the user's
       // own grants second. The second pass can then override the first.
-      List<ConnectedSystem> positinSystemCodeById = this.GetOrgGroupPositinSystemCodeByID(userID);
-      List<ConnectedSystemEnable> connectedSystemEnableList = this.GetUserSystemCodeByID(userID);
+      List<ConnectedSystem> inheritedSystems = this.GetOrgGroupPositinSystemCodeByID(userID);
+      List<ConnectedSystemEnable> directGrants = this.GetUserSystemCodeByID(userID);
       // The first occurrence of a system code wins, so the same system reached through several
       // organisations, groups or positions appears only once.
-      foreach (ConnectedSystem connectedSystem in positinSystemCodeById)
+      foreach (ConnectedSystem connectedSystem in inheritedSystems)
       {
         if (!dictionary.ContainsKey(connectedSystem.SystemCode))
           dictionary.Add(connectedSystem.SystemCode, connectedSystem);
@@ -270,7 +270,7 @@ namespace ZALNERA.SSO.Management.DAL.Providers
       // and an enabled one adds a system that was not inherited. For example, inherited {A, B}
       // with direct grants A disabled and C enabled gives {B, C}. A direct grant that is enabled
       // for a system already inherited leaves the inherited entry in place.
-      foreach (ConnectedSystemEnable connectedSystemEnable in connectedSystemEnableList)
+      foreach (ConnectedSystemEnable connectedSystemEnable in directGrants)
       {
         if (dictionary.ContainsKey(connectedSystemEnable.SystemCode))
         {
@@ -342,8 +342,8 @@ namespace ZALNERA.SSO.Management.DAL.Providers
           return entity;
         // The left joins keep a grant row even when its organisation, group, position or system
         // record is missing. In that case the names come back NULL and are read as empty.
-        string str = "SELECT     TS_AuthInfo.SystemCode, TS_ConnectedSystem.SystemEnName, TS_ConnectedSystem.SystemChName, TS_ConnectedSystem.SystemURL, \r\n                      TS_ConnectedSystem.ShortName, TS_AuthInfo.OrgID, TS_AuthInfo.GroupID, TS_AuthInfo.PositionID, TS_AuthInfo.UserID, \r\n                      TS_AuthInfo.Enable, TF_Organization.OrgName, TF_Group.GroupName, TF_Position.PositionName\r\nFROM         TS_AuthInfo LEFT OUTER JOIN\r\n                      TF_Position ON TS_AuthInfo.PositionID = TF_Position.PositionID LEFT OUTER JOIN\r\n                      TF_Group ON TS_AuthInfo.GroupID = TF_Group.GroupID LEFT OUTER JOIN\r\n                      TF_Organization ON TS_AuthInfo.OrgID = TF_Organization.OrgID LEFT OUTER JOIN\r\n                      TS_ConnectedSystem ON TS_AuthInfo.SystemCode = TS_ConnectedSystem.SystemCode\r\nWhere (TS_AuthInfo.OrgID in (select OrgID From TF_UserOrg Where UserID=@UserID)\r\n\t\t\tor TS_AuthInfo.PositionID in (select PositionID From TF_UserPosition Where UserID=@UserID)\r\n\t\t\tor TS_AuthInfo.GroupID in (select GroupID From TF_UserGroup Where UserID=@UserID))\r\nAND TS_AuthInfo.SystemCode=@SystemCode";
-        using (DbCommand textCommand = connectionHelper.CreateTextCommand(str))
+        string sql = "SELECT     TS_AuthInfo.SystemCode, TS_ConnectedSystem.SystemEnName, TS_ConnectedSystem.SystemChName, TS_ConnectedSystem.SystemURL, \r\n                      TS_ConnectedSystem.ShortName, TS_AuthInfo.OrgID, TS_AuthInfo.GroupID, TS_AuthInfo.PositionID, TS_AuthInfo.UserID, \r\n                      TS_AuthInfo.Enable, TF_Organization.OrgName, TF_Group.GroupName, TF_Position.PositionName\r\nFROM         TS_AuthInfo LEFT OUTER JOIN\r\n                      TF_Position ON TS_AuthInfo.PositionID = TF_Position.PositionID LEFT OUTER JOIN\r\n                      TF_Group ON TS_AuthInfo.GroupID = TF_Group.GroupID LEFT OUTER JOIN\r\n                      TF_Organization ON TS_AuthInfo.OrgID = TF_Organization.OrgID LEFT OUTER JOIN\r\n                      TS_ConnectedSystem ON TS_AuthInfo.SystemCode = TS_ConnectedSystem.SystemCode\r\nWhere (TS_AuthInfo.OrgID in (select OrgID From TF_UserOrg Where UserID=@UserID)\r\n\t\t\tor TS_AuthInfo.PositionID in (select PositionID From TF_UserPosition Where UserID=@UserID)\r\n\t\t\tor TS_AuthInfo.GroupID in (select GroupID From TF_UserGroup Where UserID=@UserID))\r\nAND TS_AuthInfo.SystemCode=@SystemCode";
+        using (DbCommand textCommand = connectionHelper.CreateTextCommand(sql))
         {
           DbParameterCollection parameters = textCommand.Parameters;
           parameters.Add(connectionHelper.CreateParameter("@SystemCode", systemCode));
@@ -369,33 +369,33 @@ namespace ZALNERA.SSO.Management.DAL.Providers
                 };
               // A NULL ID becomes -1, so the > 0 checks below skip it. An ID of 0 is skipped the
               // same way.
-              long num1 = dbDataReader.IsDBNull(dbDataReader.GetOrdinal("OrgID")) ? -1L : dbDataReader.GetInt64(dbDataReader.GetOrdinal("OrgID"));
-              int num2 = dbDataReader.IsDBNull(dbDataReader.GetOrdinal("PositionID")) ? -1 : dbDataReader.GetInt32(dbDataReader.GetOrdinal("PositionID"));
-              int num3 = dbDataReader.IsDBNull(dbDataReader.GetOrdinal("GroupID")) ? -1 : dbDataReader.GetInt32(dbDataReader.GetOrdinal("GroupID"));
+              long orgID = dbDataReader.IsDBNull(dbDataReader.GetOrdinal("OrgID")) ? -1L : dbDataReader.GetInt64(dbDataReader.GetOrdinal("OrgID"));
+              int positionID = dbDataReader.IsDBNull(dbDataReader.GetOrdinal("PositionID")) ? -1 : dbDataReader.GetInt32(dbDataReader.GetOrdinal("PositionID"));
+              int groupID = dbDataReader.IsDBNull(dbDataReader.GetOrdinal("GroupID")) ? -1 : dbDataReader.GetInt32(dbDataReader.GetOrdinal("GroupID"));
               // Each row goes into at most one list, in the order organisation, then position,
               // then group. A row that carries both an OrgID and a PositionID is listed only under
               // Orgs.
-              if (num1 > 0L)
+              if (orgID > 0L)
               {
                 entity.Orgs.Add(new Organization()
                 {
-                  OrgID = num1,
+                  OrgID = orgID,
                   OrgName = dbDataReader.IsDBNull(dbDataReader.GetOrdinal("OrgName")) ? string.Empty : dbDataReader.GetString(dbDataReader.GetOrdinal("OrgName"))
                 });
               }
-              else if (num2 > 0)
+              else if (positionID > 0)
               {
                 entity.Positions.Add(new Position()
                 {
-                  PositionID = num2,
+                  PositionID = positionID,
                   PositionName = dbDataReader.IsDBNull(dbDataReader.GetOrdinal("PositionName")) ? string.Empty : dbDataReader.GetString(dbDataReader.GetOrdinal("PositionName"))
                 });
               }
-              else if (num3 > 0)
+              else if (groupID > 0)
               {
                 entity.Groups.Add(new Group()
                 {
-                  GroupID = num3,
+                  GroupID = groupID,
                   GroupName = dbDataReader.IsDBNull(dbDataReader.GetOrdinal("GroupName")) ? string.Empty : dbDataReader.GetString(dbDataReader.GetOrdinal("GroupName"))
                 });
               }
@@ -454,8 +454,8 @@ namespace ZALNERA.SSO.Management.DAL.Providers
       {
         if (!connectionHelper.HasConnection)
           return entity;
-        string str = "SELECT TS_AuthInfo.SystemCode, TS_ConnectedSystem.SystemEnName, TS_ConnectedSystem.SystemChName, TS_ConnectedSystem.SystemURL, \r\n\tTS_ConnectedSystem.ShortName, TS_AuthInfo.OrgID, TS_AuthInfo.GroupID, TS_AuthInfo.PositionID, TS_AuthInfo.UserID, \r\n\tTS_AuthInfo.Enable, TF_User.UserName\r\nFROM TS_AuthInfo \r\nLEFT OUTER JOIN TS_ConnectedSystem ON TS_AuthInfo.SystemCode = TS_ConnectedSystem.SystemCode\r\nLEFT OUTER JOIN TF_User ON TS_AuthInfo.UserID = TF_User.UserID\r\nWhere TS_AuthInfo.UserID=@UserID\r\nAND TS_AuthInfo.SystemCode=@SystemCode\r\nAND TS_AuthInfo.Enable = @Enable";
-        using (DbCommand textCommand = connectionHelper.CreateTextCommand(str))
+        string sql = "SELECT TS_AuthInfo.SystemCode, TS_ConnectedSystem.SystemEnName, TS_ConnectedSystem.SystemChName, TS_ConnectedSystem.SystemURL, \r\n\tTS_ConnectedSystem.ShortName, TS_AuthInfo.OrgID, TS_AuthInfo.GroupID, TS_AuthInfo.PositionID, TS_AuthInfo.UserID, \r\n\tTS_AuthInfo.Enable, TF_User.UserName\r\nFROM TS_AuthInfo \r\nLEFT OUTER JOIN TS_ConnectedSystem ON TS_AuthInfo.SystemCode = TS_ConnectedSystem.SystemCode\r\nLEFT OUTER JOIN TF_User ON TS_AuthInfo.UserID = TF_User.UserID\r\nWhere TS_AuthInfo.UserID=@UserID\r\nAND TS_AuthInfo.SystemCode=@SystemCode\r\nAND TS_AuthInfo.Enable = @Enable";
+        using (DbCommand textCommand = connectionHelper.CreateTextCommand(sql))
         {
           DbParameterCollection parameters = textCommand.Parameters;
           parameters.Add(connectionHelper.CreateParameter("@SystemCode", systemCode));
@@ -594,20 +594,20 @@ namespace ZALNERA.SSO.Management.DAL.Providers
     /// </summary>
     public int GetCountConnectedSystemOrgByOrgName(string orgName, string systemCode)
     {
-      int num = 0;
+      int count = 0;
       using (DbConnectionHelper connectionHelper = CreateConnection())
       {
         if (!connectionHelper.HasConnection)
-          return num;
+          return count;
         string commandText = "GetCountConnectedSystemOrgByOrgName";
         using (DbCommand textCommand = connectionHelper.CreateTextCommand(commandText))
         {
           textCommand.CommandType = System.Data.CommandType.StoredProcedure;
           textCommand.Parameters.Add(connectionHelper.CreateParameter("@OrgName", orgName));
           textCommand.Parameters.Add(connectionHelper.CreateParameter("@SystemCode", systemCode));
-          num = Convert.ToInt32(textCommand.ExecuteScalar());
+          count = Convert.ToInt32(textCommand.ExecuteScalar());
         }
-        return num;
+        return count;
       }
     }
 
@@ -680,19 +680,19 @@ namespace ZALNERA.SSO.Management.DAL.Providers
 
     public int GetCountPositionByPositionName(string positionName)
     {
-      int num = 0;
+      int count = 0;
       using (DbConnectionHelper connectionHelper = CreateConnection())
       {
         if (!connectionHelper.HasConnection)
-          return num;
+          return count;
         string commandText = "GetCountPositionByPositionName";
         using (DbCommand textCommand = connectionHelper.CreateTextCommand(commandText))
         {
           textCommand.CommandType = System.Data.CommandType.StoredProcedure;
           textCommand.Parameters.Add(connectionHelper.CreateParameter("@PositionName", positionName));
-          num = Convert.ToInt32(textCommand.ExecuteScalar());
+          count = Convert.ToInt32(textCommand.ExecuteScalar());
         }
-        return num;
+        return count;
       }
     }
 
@@ -754,21 +754,21 @@ namespace ZALNERA.SSO.Management.DAL.Providers
 
     public int GetLocatePositionRecordOrderByPositionID(int positionID)
     {
-      int num = 0;
+      int count = 0;
       using (DbConnectionHelper connectionHelper = CreateConnection())
       {
         if (!connectionHelper.HasConnection)
-          return num;
+          return count;
         // Counting IDs less than or equal to the given one gives the 1-based rank of the position
         // in ascending PositionID order. For example, with IDs 3, 7 and 9, ID 7 gives 2. An ID
         // that is not present still returns how many IDs lie below it.
-        string str = "select Count(PositionID) from TF_Position where TF_Position.PositionID <= @PositionID";
-        using (DbCommand textCommand = connectionHelper.CreateTextCommand(str))
+        string sql = "select Count(PositionID) from TF_Position where TF_Position.PositionID <= @PositionID";
+        using (DbCommand textCommand = connectionHelper.CreateTextCommand(sql))
         {
           textCommand.Parameters.Add(connectionHelper.CreateParameter("@PositionID", positionID));
-          num = Convert.ToInt32(textCommand.ExecuteScalar());
+          count = Convert.ToInt32(textCommand.ExecuteScalar());
         }
-        return num;
+        return count;
       }
     }
 
@@ -778,20 +778,20 @@ namespace ZALNERA.SSO.Management.DAL.Providers
     /// </summary>
     public int GetCountGroupByGroupName(string groupName, string userId)
     {
-      int num = 0;
+      int count = 0;
       using (DbConnectionHelper connectionHelper = CreateConnection())
       {
         if (!connectionHelper.HasConnection)
-          return num;
+          return count;
         string commandText = "GetCountGroupByGroupName";
         using (DbCommand textCommand = connectionHelper.CreateTextCommand(commandText))
         {
           textCommand.CommandType = System.Data.CommandType.StoredProcedure;
           textCommand.Parameters.Add(connectionHelper.CreateParameter("@GroupName", groupName));
           textCommand.Parameters.Add(connectionHelper.CreateParameter("@UserID", userId));
-          num = Convert.ToInt32(textCommand.ExecuteScalar());
+          count = Convert.ToInt32(textCommand.ExecuteScalar());
         }
-        return num;
+        return count;
       }
     }
 
@@ -865,8 +865,8 @@ namespace ZALNERA.SSO.Management.DAL.Providers
       {
         if (!connectionHelper.HasConnection)
           return list;
-        string str = "SELECT TUser.UserID, TUser.UserName, TUser.RTXNo, TUser.Email, TUser.Mobil, TUserOrg.OrgID as OrgID, TAuthInfo.SystemCode, TAuthInfo.[Enable], TOrgAuthInfo.SystemCode as OrgSystemCode, TOrgAuthInfo.[Enable] as OrgEnable, TPositionAuthInfo.SystemCode as PositionSystemCode, TPositionAuthInfo.[Enable] as PositionEnable, TGroupAuthInfo.SystemCode as GroupSystemCode, TGroupAuthInfo.[Enable] as GroupEnable FROM TF_User TUser     INNER JOIN (         select TF_UserOrg.UserID as UserOrg_UserID,TF_UserOrg.OrgID from TF_UserOrg     ) as TUserOrg     on TUser.UserID=TUserOrg.UserOrg_UserID     Left JOIN (         SELECT TS_AuthInfo.UserID as AuthInfo_UserID,TS_AuthInfo.SystemCode as SystemCode, [Enable]         FROM TS_AuthInfo          Where TS_AuthInfo.SystemCode=@SystemCode     ) TAuthInfo     ON TUser.UserID=TAuthInfo.AuthInfo_UserID     LEFT OUTER JOIN TS_AuthInfo AS TOrgAuthInfo     RIGHT OUTER JOIN TF_UserOrg ON TOrgAuthInfo.OrgID = TF_UserOrg.OrgID  ON      TUser.UserID = TF_UserOrg.UserID And TOrgAuthInfo.SystemCode=@SystemCode     LEFT OUTER JOIN TS_AuthInfo AS TPositionAuthInfo     RIGHT OUTER JOIN TF_UserPosition ON TPositionAuthInfo.PositionID = TF_UserPosition.PositionID ON      TUser.UserID = TF_UserPosition.UserID And TPositionAuthInfo.SystemCode=@SystemCode     LEFT OUTER JOIN TS_AuthInfo AS TGroupAuthInfo     RIGHT OUTER JOIN TF_UserGroup ON TGroupAuthInfo.GroupID = TF_UserGroup.GroupID ON      TUser.UserID = TF_UserGroup.UserID And TGroupAuthInfo.SystemCode=@SystemCode where TUserOrg.OrgID=@OrgID";
-        using (DbCommand textCommand = connectionHelper.CreateTextCommand(str))
+        string sql = "SELECT TUser.UserID, TUser.UserName, TUser.RTXNo, TUser.Email, TUser.Mobil, TUserOrg.OrgID as OrgID, TAuthInfo.SystemCode, TAuthInfo.[Enable], TOrgAuthInfo.SystemCode as OrgSystemCode, TOrgAuthInfo.[Enable] as OrgEnable, TPositionAuthInfo.SystemCode as PositionSystemCode, TPositionAuthInfo.[Enable] as PositionEnable, TGroupAuthInfo.SystemCode as GroupSystemCode, TGroupAuthInfo.[Enable] as GroupEnable FROM TF_User TUser     INNER JOIN (         select TF_UserOrg.UserID as UserOrg_UserID,TF_UserOrg.OrgID from TF_UserOrg     ) as TUserOrg     on TUser.UserID=TUserOrg.UserOrg_UserID     Left JOIN (         SELECT TS_AuthInfo.UserID as AuthInfo_UserID,TS_AuthInfo.SystemCode as SystemCode, [Enable]         FROM TS_AuthInfo          Where TS_AuthInfo.SystemCode=@SystemCode     ) TAuthInfo     ON TUser.UserID=TAuthInfo.AuthInfo_UserID     LEFT OUTER JOIN TS_AuthInfo AS TOrgAuthInfo     RIGHT OUTER JOIN TF_UserOrg ON TOrgAuthInfo.OrgID = TF_UserOrg.OrgID  ON      TUser.UserID = TF_UserOrg.UserID And TOrgAuthInfo.SystemCode=@SystemCode     LEFT OUTER JOIN TS_AuthInfo AS TPositionAuthInfo     RIGHT OUTER JOIN TF_UserPosition ON TPositionAuthInfo.PositionID = TF_UserPosition.PositionID ON      TUser.UserID = TF_UserPosition.UserID And TPositionAuthInfo.SystemCode=@SystemCode     LEFT OUTER JOIN TS_AuthInfo AS TGroupAuthInfo     RIGHT OUTER JOIN TF_UserGroup ON TGroupAuthInfo.GroupID = TF_UserGroup.GroupID ON      TUser.UserID = TF_UserGroup.UserID And TGroupAuthInfo.SystemCode=@SystemCode where TUserOrg.OrgID=@OrgID";
+        using (DbCommand textCommand = connectionHelper.CreateTextCommand(sql))
         {
           textCommand.Parameters.Add(connectionHelper.CreateParameter("@OrgID", orgID));
           textCommand.Parameters.Add(connectionHelper.CreateParameter("@SystemCode", systemCode));
@@ -885,7 +885,7 @@ namespace ZALNERA.SSO.Management.DAL.Providers
               userConnectedSystem.OrgID = dbDataReader.GetInt64(5);
               userConnectedSystem.SystemCode = dbDataReader.IsDBNull(6) ? string.Empty : dbDataReader.GetString(6);
               // The explicit user Enable in column 7 decides on its own when it is present.
-              bool flag;
+              bool enable;
               if (dbDataReader.IsDBNull(7))
               {
                 // With no explicit user Enable, the user is enabled if any of these holds: a
@@ -893,17 +893,17 @@ namespace ZALNERA.SSO.Management.DAL.Providers
                 // system is enabled. Each of those grant sources follows the same rule as the
                 // user grant: a NULL Enable still counts as true when that source's SystemCode
                 // column is non-null.
-                flag = !dbDataReader.IsDBNull(6);
+                enable = !dbDataReader.IsDBNull(6);
                 // Columns 8/9 hold the organisation grant, 10/11 the position grant and 12/13
                 // the group grant. They are read by ordinal, so the SELECT order must stay as
                 // written.
-                flag = flag || (dbDataReader.IsDBNull(9) ? !dbDataReader.IsDBNull(8) : dbDataReader.GetBoolean(9));
-                flag = flag || (dbDataReader.IsDBNull(11) ? !dbDataReader.IsDBNull(10) : dbDataReader.GetBoolean(11));
-                flag = flag || (dbDataReader.IsDBNull(13) ? !dbDataReader.IsDBNull(12) : dbDataReader.GetBoolean(13));
+                enable = enable || (dbDataReader.IsDBNull(9) ? !dbDataReader.IsDBNull(8) : dbDataReader.GetBoolean(9));
+                enable = enable || (dbDataReader.IsDBNull(11) ? !dbDataReader.IsDBNull(10) : dbDataReader.GetBoolean(11));
+                enable = enable || (dbDataReader.IsDBNull(13) ? !dbDataReader.IsDBNull(12) : dbDataReader.GetBoolean(13));
               }
               else
-                flag = dbDataReader.GetBoolean(7);
-              userConnectedSystem.Enable = flag;
+                enable = dbDataReader.GetBoolean(7);
+              userConnectedSystem.Enable = enable;
               list.Add(userConnectedSystem);
             }
           }
@@ -1062,19 +1062,19 @@ namespace ZALNERA.SSO.Management.DAL.Providers
     /// </summary>
     public int GetSystemObjectCountBySystemCode(string systemCode)
     {
-      int num = 0;
+      int count = 0;
       using (DbConnectionHelper connectionHelper = CreateConnection())
       {
         if (!connectionHelper.HasConnection)
-          return num;
+          return count;
         string commandText = "GetCountSystemObjectBySystemCode";
         using (DbCommand textCommand = connectionHelper.CreateTextCommand(commandText))
         {
           textCommand.CommandType = System.Data.CommandType.StoredProcedure;
           textCommand.Parameters.Add(connectionHelper.CreateParameter("@SystemCode", systemCode));
-          num = Convert.ToInt32(textCommand.ExecuteScalar());
+          count = Convert.ToInt32(textCommand.ExecuteScalar());
         }
-        return num;
+        return count;
       }
     }
   }
