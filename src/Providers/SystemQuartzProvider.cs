@@ -146,7 +146,7 @@ namespace ZALNERA.SSO.Management.DAL.Providers
                 if (conn.HasConnection)
                 {
                     string sql = @"SELECT * FROM dbo.UP_Attachment";
-                    sql += " WHERE AttachmentID=@Id"; ;
+                    sql += " WHERE AttachmentID=@Id";
                     using (DbCommand cmd = conn.CreateTextCommand(sql))
                     {
                         DbParameterCollection dpc = cmd.Parameters;
@@ -227,8 +227,7 @@ namespace ZALNERA.SSO.Management.DAL.Providers
                         {
                             while (rdr.Read())
                             {
-                                UpAttachment upAttachment = new UpAttachment();
-                                upAttachment = this.ConvertToInfo(rdr);
+                                UpAttachment upAttachment = this.ConvertToInfo(rdr);
                                 list.Add(upAttachment);
                             }
                         }
@@ -277,9 +276,8 @@ namespace ZALNERA.SSO.Management.DAL.Providers
                         {
                             while (rdr.Read())
                             {
-                                UPSystemUpgrade upAttachment = new UPSystemUpgrade();
-                                upAttachment = this.ConvertToUpSystemInfo(rdr);
-                                list.Add(upAttachment);
+                                UPSystemUpgrade upSystemUpgrade = this.ConvertToUpSystemInfo(rdr);
+                                list.Add(upSystemUpgrade);
                             }
                         }
                     }
@@ -298,7 +296,7 @@ namespace ZALNERA.SSO.Management.DAL.Providers
             // This starts as an empty model, not null. When no row matches, the caller gets an
             // object with default values (VersionNo 0) instead of null, so check VersionNo rather
             // than testing for null.
-            UPSystemUpgrade upAttachment = new UPSystemUpgrade();
+            UPSystemUpgrade upSystemUpgrade = new UPSystemUpgrade();
             using (var conn = CreateConnection())
             {
                 if (conn.HasConnection)
@@ -312,13 +310,13 @@ namespace ZALNERA.SSO.Management.DAL.Providers
                         {
                             if (rdr.Read())
                             {
-                                upAttachment = this.ConvertToUpSystemInfo(rdr);
+                                upSystemUpgrade = this.ConvertToUpSystemInfo(rdr);
                             }
                         }
                     }
                 }
             }
-            return upAttachment;
+            return upSystemUpgrade;
         }
 
         /// <summary>
@@ -421,7 +419,7 @@ namespace ZALNERA.SSO.Management.DAL.Providers
         /// <returns></returns>
         private UPSystemUpgrade ConvertToUpSystemInfo(DbDataReader rdr)
         {
-            UPSystemUpgrade sysAttInfo = new UPSystemUpgrade();
+            UPSystemUpgrade upSystemUpgrade = new UPSystemUpgrade();
             for (int i = 0; i < rdr.FieldCount; i++)
             {
                 // Matching is by column name and case-sensitive. A column renamed in the table is
@@ -429,56 +427,56 @@ namespace ZALNERA.SSO.Management.DAL.Providers
                 switch (rdr.GetName(i))
                 {
                     case "VersionNo":
-                        sysAttInfo.VersionNo = rdr.IsDBNull(i) ? 0 : rdr.GetInt32(i);
+                        upSystemUpgrade.VersionNo = rdr.IsDBNull(i) ? 0 : rdr.GetInt32(i);
                         break;
 
                     case "VersionContent":
-                        sysAttInfo.VersionContent = rdr.IsDBNull(i) ? string.Empty : rdr.GetString(i);
+                        upSystemUpgrade.VersionContent = rdr.IsDBNull(i) ? string.Empty : rdr.GetString(i);
                         break;
 
                     case "Flness":
-                        sysAttInfo.Flness = rdr.IsDBNull(i) ? 0 : rdr.GetInt32(i);
+                        upSystemUpgrade.Flness = rdr.IsDBNull(i) ? 0 : rdr.GetInt32(i);
                         break;
 
                     case "TaskType":
-                        sysAttInfo.TaskType = rdr.IsDBNull(i) ? 0 : rdr.GetInt32(i);
+                        upSystemUpgrade.TaskType = rdr.IsDBNull(i) ? 0 : rdr.GetInt32(i);
                         break;
 
                     case "CreateTime":
-                        sysAttInfo.CreateTime = rdr.IsDBNull(i) ? new DateTime(1900, 1, 1) : rdr.GetDateTime(i);
+                        upSystemUpgrade.CreateTime = rdr.IsDBNull(i) ? new DateTime(1900, 1, 1) : rdr.GetDateTime(i);
                         break;
 
                     case "CreateUserID":
-                        sysAttInfo.CreateUserID = rdr.IsDBNull(i) ? string.Empty : rdr.GetString(i);
+                        upSystemUpgrade.CreateUserID = rdr.IsDBNull(i) ? string.Empty : rdr.GetString(i);
                         break;
 
                     case "CreateUserName":
-                        sysAttInfo.CreateUserName = rdr.IsDBNull(i) ? string.Empty : rdr.GetString(i);
+                        upSystemUpgrade.CreateUserName = rdr.IsDBNull(i) ? string.Empty : rdr.GetString(i);
                         break;
 
                     case "IsOpen":
                         // A NULL IsOpen reads as false.
-                        sysAttInfo.IsOpen = rdr.IsDBNull(i) ? false : rdr.GetBoolean(i);
+                        upSystemUpgrade.IsOpen = rdr.IsDBNull(i) ? false : rdr.GetBoolean(i);
                         break;
 
                     case "OptionType":
-                        sysAttInfo.OptionType = rdr.IsDBNull(i) ? 0 : rdr.GetInt32(i);
+                        upSystemUpgrade.OptionType = rdr.IsDBNull(i) ? 0 : rdr.GetInt32(i);
                         break;
 
                     case "UpTimeID":
-                        sysAttInfo.UpTimeID = rdr.IsDBNull(i) ? 0 : rdr.GetInt32(i);
+                        upSystemUpgrade.UpTimeID = rdr.IsDBNull(i) ? 0 : rdr.GetInt32(i);
                         break;
 
                     case "SystemSettingID":
-                        sysAttInfo.SystemSettingID = rdr.IsDBNull(i) ? 0 : rdr.GetInt32(i);
+                        upSystemUpgrade.SystemSettingID = rdr.IsDBNull(i) ? 0 : rdr.GetInt32(i);
                         break;
 
                     case "HistoryNO":
-                        sysAttInfo.HistoryNO = rdr.IsDBNull(i) ? 0 : rdr.GetInt32(i);
+                        upSystemUpgrade.HistoryNO = rdr.IsDBNull(i) ? 0 : rdr.GetInt32(i);
                         break;
                 }
             }
-            return sysAttInfo;
+            return upSystemUpgrade;
         }
 
     }
