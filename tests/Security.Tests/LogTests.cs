@@ -6,7 +6,7 @@ using ZALNERA.SSO.Management.DAL.Providers;
 
 namespace Security.Tests
 {
-    /// <summary>J14 audit log.</summary>
+    /// <summary>The audit log.</summary>
     public class LogTests : IClassFixture<TestDatabase>
     {
         readonly TestDatabase db;

@@ -6,7 +6,7 @@ using ZALNERA.SSO.Management.DAL.Providers;
 
 namespace Security.Tests
 {
-    /// <summary>J3 passwords and account state.</summary>
+    /// <summary>Passwords and account state.</summary>
     public class PasswordTests : IClassFixture<TestDatabase>
     {
         readonly UserProvider users = new UserProvider();

@@ -5,7 +5,7 @@ using ZALNERA.SSO.Management.DAL.Providers;
 
 namespace Security.Tests
 {
-    /// <summary>J22 system settings and key date-time settings.</summary>
+    /// <summary>System settings and key date-time settings.</summary>
     public class SettingsTests : IClassFixture<TestDatabase>
     {
         readonly SystemSettingProvider settings = new SystemSettingProvider();

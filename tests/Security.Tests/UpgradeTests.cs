@@ -7,7 +7,7 @@ using ZALNERA.SSO.Management.DAL.Providers;
 
 namespace Security.Tests
 {
-    /// <summary>J23 system upgrade tasks and their attachments.</summary>
+    /// <summary>System upgrade tasks and their attachments.</summary>
     public class UpgradeTests : IClassFixture<TestDatabase>
     {
         readonly SystemUpgradeProvider upgrades = new SystemUpgradeProvider();

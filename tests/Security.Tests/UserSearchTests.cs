@@ -6,7 +6,7 @@ using ZALNERA.SSO.Management.DAL.Providers;
 
 namespace Security.Tests
 {
-    /// <summary>J2 user search pages and J4 user lists as DataSets.</summary>
+    /// <summary>User search pages and user lists as DataSets.</summary>
     public class UserSearchTests : IClassFixture<TestDatabase>
     {
         readonly UserProvider users = new UserProvider();
